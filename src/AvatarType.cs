@@ -1,0 +1,15 @@
+/// <summary>
+/// Type of avatar.
+/// </summary>
+public enum AvatarType
+{
+	/// <summary>
+	/// Waiting avatar for matchmaking.
+	/// </summary>
+	MatchmakingWaitingAvatar = 0,
+
+	/// <summary>
+	/// Avatar that can move around.
+	/// </summary>
+	PartyAvatar = 1,
+}

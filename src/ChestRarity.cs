@@ -1,0 +1,8 @@
+public enum ChestRarity : int
+{
+    Daily = 0,
+    Bronze = 1,
+    Silver = 2,
+    Gold = 3,
+    Diamond = 4,
+}

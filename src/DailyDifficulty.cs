@@ -1,0 +1,6 @@
+public enum DailyDifficulty : int
+{
+    Easy = 0,
+    Medium = 1,
+    Hard = 2,
+}

@@ -1,0 +1,5 @@
+public enum IABehavior : int
+{
+    AttackPlayerOnly = 0,
+    Jeep = 1,
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Empty component: attaching it adds no behaviour.
+/// </summary>
+public class SwitchOnOffToggle : MonoBehaviour
+{
+}

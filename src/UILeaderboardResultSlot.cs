@@ -1,0 +1,81 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+using Facebook.Unity;
+
+public class UILeaderboardResultSlot : MonoBehaviour
+{
+    public Text PlayerName;
+    public Text Rank;
+    public List<GameObject> IconRank;
+    public Text Level;
+    public Image ProfilePic;
+    public Text WaveReached;
+    public Text TimeReached;
+    public Text Trophies;
+    public GameObject UpArrow;
+    public GameObject DownArrow;
+    
+    private long mUserIdForPic;
+
+    /// <summary>
+    /// data holds semicolon-separated fields, name;numericId;level, for example "Ann;123;7".
+    /// long.Parse throws if the id is not numeric. rank must be at least 1, and ranks 1 to 3 need
+    /// three IconRank entries.
+    /// </summary>
+    public void Init(string data, int rank, bool newRank, bool PVP)
+    {
+        List<string> splitedData = SplitData(data);
+        PlayerName.text = splitedData[0];
+        mUserIdForPic = long.Parse(splitedData[1]);
+        RequestProfilePicture();
+        Level.text = splitedData[2];
+
+        if (rank <= 3)
+        {
+            Rank.gameObject.SetActive(false);
+            IconRank[rank - 1].SetActive(true);
+        }
+        else
+        {
+            Rank.text = rank.ToString();
+        }
+
+        // Both arrows are reset first so an earlier Init does not leave one showing.
+        DownArrow.SetActive(false);
+        UpArrow.SetActive(false);
+        if (newRank) UpArrow.SetActive(true);
+    }
+
+    private List<string> SplitData(string data)
+    {
+        List<string> splitedData = new List<string>();
+        // Split keeps empty fields, so the indexes stay aligned.
+        string[] dataSplited = data.Split(new char[] { ';' });
+
+        for (int t = 0; t < dataSplited.Length; t++)
+        {
+            splitedData.Add(dataSplited[t]);
+        }
+
+        return splitedData;
+    }    
+
+    void RequestProfilePicture()
+    {
+        // The Graph request is asynchronous, and the callback may run after this slot is gone.
+        FB.API(string.Format("/{0}/picture", mUserIdForPic), HttpMethod.GET, delegate (IGraphResult graphResult)
+        {
+            if (!string.IsNullOrEmpty(graphResult.Error))
+            {
+                Debug.Log("could not get photo: " + graphResult.Error);
+            }
+            else if (graphResult.Texture != null)
+            {
+                Sprite newSprite = Sprite.Create(graphResult.Texture, new Rect(0, 0, graphResult.Texture.width, graphResult.Texture.height), new Vector2(0, 0));
+                // Unity's bool check on ProfilePic is false once the component is destroyed.
+                if (ProfilePic) ProfilePic.sprite = newSprite;
+            }
+        });
+    }
+}
