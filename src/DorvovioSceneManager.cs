@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Colorful;
-using Photon;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,17 +1,12 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Rewired;
 using TMPro;
 using UnityEngine.UI;
-using UnityEngine.Analytics;
 using UnityEngine.Audio;
-using UnityEngine.Purchasing;
 #if FB_APP
 using Facebook.Unity;
 #endif
-using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.GameCenter;
 
 public class MenuManager : MonoBehaviour
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Rewired;
-using UnityEngine.Purchasing;
 
 public class NotificationManager : MonoBehaviour
 {

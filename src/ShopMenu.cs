@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Stores;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using Photon.Realtime;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

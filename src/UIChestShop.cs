@@ -1,6 +1,5 @@
 using TMPro;
 using UnityEngine;
-using UnityEngine.Store;
 using UnityEngine.UI;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Facebook.Unity;
 
 /// <summary>
 /// HUD overlay singleton. Awake stores the instance and then deactivates the object, so the overlay

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine.Store;
 using TMPro;
 using UnityEngine;
 #if USE_KONGREGATE

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using PlayFab;
 using Random = UnityEngine.Random;
 using UnityEngine.SceneManagement;
-using Rewired;
 
 /// <summary>
 /// Results screen shown after each death. SwipeIn sets everything up, UpdateUIResults counts the

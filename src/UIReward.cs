@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using TMPro;
 using System.Collections;
 using System.Collections.Generic;
-using DarkTonic.MasterAudio;
 
 /// <summary>
 /// Card for one unboxed reward. Init fills it in while it is hidden, and its animation starts when

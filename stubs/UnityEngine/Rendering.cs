@@ -1,0 +1,161 @@
+// Stand-in for the Unity engine's rendering, animation, camera and audio components. Nothing is drawn
+// and nothing sounds: each keeps the state that the game sets and reads. Not Unity's code.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public float fieldOfView = 60f;
+        public bool orthographic;
+        public float orthographicSize = 5f;
+        public int cullingMask = ~0;
+
+        /// <summary>The first enabled camera tagged MainCamera.</summary>
+        public static Camera main
+        {
+            get
+            {
+                foreach (GameObject g in Engine.Live())
+                    if (g.activeInHierarchy && g.CompareTag("MainCamera") && g.GetComponent<Camera>() is Camera c && c.enabled) return c;
+                return null;
+            }
+        }
+
+        public Ray ScreenPointToRay(Vector3 p)
+        {
+            float aspect = (float)Screen.width / Screen.height, tan = Mathf.Sin(fieldOfView * Mathf.Deg2Rad / 2) / Mathf.Cos(fieldOfView * Mathf.Deg2Rad / 2);
+            float x = (2 * p.x / Screen.width - 1), y = (2 * p.y / Screen.height - 1);
+            if (orthographic)
+                return new Ray(transform.position + transform.rotation * new Vector3(x * orthographicSize * aspect, y * orthographicSize, 0), transform.forward);
+            return new Ray(transform.position, transform.rotation * new Vector3(x * tan * aspect, y * tan, 1));
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 world)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (world - transform.position);
+            float aspect = (float)Screen.width / Screen.height, tan = Mathf.Sin(fieldOfView * Mathf.Deg2Rad / 2) / Mathf.Cos(fieldOfView * Mathf.Deg2Rad / 2);
+            if (local.z == 0) return new Vector3(0, 0, 0);
+            return new Vector3((local.x / local.z / tan / aspect + 1) * Screen.width / 2, (local.y / local.z / tan + 1) * Screen.height / 2, local.z);
+        }
+    }
+
+    public class AudioListener : Behaviour { public static float volume = 1f; }
+
+    public class Light : Behaviour { public Color color = Color.white; public float intensity = 1f; }
+
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<string, object> mParameters = new Dictionary<string, object>();
+        public float speed = 1f;
+        /// <summary>The last state that Play asked for.</summary>
+        public string CurrentState { get; private set; }
+        public void Play(string state, int layer = -1, float normalizedTime = 0f) { CurrentState = state; }
+        public void SetBool(string name, bool value) { mParameters[name] = value; }
+        public bool GetBool(string name) { return mParameters.TryGetValue(name, out object v) && (bool)v; }
+        public void SetTrigger(string name) { mParameters[name] = true; }
+        public void ResetTrigger(string name) { mParameters.Remove(name); }
+        public void SetFloat(string name, float value) { mParameters[name] = value; }
+        public float GetFloat(string name) { return mParameters.TryGetValue(name, out object v) ? (float)v : 0f; }
+        public void SetInteger(string name, int value) { mParameters[name] = value; }
+        public int GetInteger(string name) { return mParameters.TryGetValue(name, out object v) ? (int)v : 0; }
+    }
+
+    public class Animation : Behaviour
+    {
+        public bool isPlaying { get; private set; }
+        public string LastPlayed { get; private set; }
+        public bool Play() { isPlaying = true; return true; }
+        public bool Play(string animation) { LastPlayed = animation; isPlaying = true; return true; }
+        public void Stop() { isPlaying = false; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public int particleCount { get { return isPlaying ? 1 : 0; } }
+        public void Play(bool withChildren = true) { isPlaying = true; }
+        public void Stop(bool withChildren = true) { isPlaying = false; }
+        public void Clear(bool withChildren = true) { }
+    }
+
+    public class Texture : Object { public int width = 1, height = 1; }
+    public class Texture2D : Texture
+    {
+        public Texture2D() { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+    }
+
+    public class Sprite : Object
+    {
+        public Rect rect { get; private set; } = new Rect(0, 0, 1, 1);
+        public Texture2D texture { get; private set; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
+    }
+
+    public class Material : Object
+    {
+        public Color color = Color.white;
+        public Vector2 mainTextureOffset;
+        public Material() { }
+        public Material(Material source) { color = source.color; mainTextureOffset = source.mainTextureOffset; }
+        public void SetTextureOffset(string name, Vector2 offset) { mainTextureOffset = offset; }
+        public void SetColor(string name, Color value) { color = value; }
+    }
+
+    public class Mesh : Object { }
+    public class MeshFilter : Component { public Mesh mesh = new Mesh(); }
+
+    public class Renderer : Component
+    {
+        [SerializeField] bool mEnabled = true;
+        public bool enabled { get { return mEnabled; } set { mEnabled = value; } }
+        public Material sharedMaterial = new Material();
+        [System.NonSerialized] Material mOwn;
+        public Material[] materials { get { return new[] { material }; } set { if (value.Length > 0) material = value[0]; } }
+        /// <summary>As in Unity, the first read gives this renderer its own copy of the shared material.</summary>
+        public Material material
+        {
+            get { if (mOwn == null) mOwn = new Material(sharedMaterial); return mOwn; }
+            set { mOwn = value; }
+        }
+    }
+    public class MeshRenderer : Renderer { }
+    public class SkinnedMeshRenderer : Renderer { }
+    public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
+
+    public class LineRenderer : Renderer
+    {
+        public float widthMultiplier = 1f;
+        public int positionCount = 2;
+        public Vector3[] Positions = new Vector3[8];
+        public void SetPosition(int index, Vector3 position)
+        {
+            if (index >= Positions.Length) System.Array.Resize(ref Positions, index + 1);
+            Positions[index] = position;
+        }
+    }
+
+    public class TrailRenderer : Renderer { public void Clear() { } }
+
+    public class AudioClip : Object { }
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public bool loop;
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixerSnapshot : Object
+    {
+        /// <summary>The snapshot that the mixer last moved to.</summary>
+        public static AudioMixerSnapshot Current { get; private set; }
+        public void TransitionTo(float timeToReach) { Current = this; }
+    }
+}
