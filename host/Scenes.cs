@@ -24,6 +24,9 @@ public static class Scenes
     {
         new GameObject("Main Camera", typeof(Camera), typeof(AudioListener)) { tag = "MainCamera" };
         new GameObject("EventSystem", typeof(EventSystem));
+        Sound sound = new GameObject("Sound").AddComponent<Sound>();
+        sound.Music = UI<AudioSource>("Music", sound.transform);
+        new GameObject("PadInput", typeof(PadInputUnity));
 
         Canvas debug = new GameObject("DebugCanvas").AddComponent<Canvas>();
         UIConsole console = UI<UIConsole>("Console", debug.transform);

@@ -24,12 +24,18 @@ namespace UnityEngine
         static bool sBuildingAsset;
         internal static string ActiveScene = "";
 
+        static List<Action> sNextFrame = new List<Action>();
+
+        /// <summary>Runs an action at the start of the next frame, as a service's answer that
+        /// arrives a frame later.</summary>
+        public static void NextFrame(Action action) { sNextFrame.Add(action); }
+
         class Invocation { public MonoBehaviour Owner; public string Method; public float Time; public float Repeat; }
 
         /// <summary>Clears the whole world, for a test that starts afresh.</summary>
         public static void Reset()
         {
-            sObjects.Clear(); sCoroutines.Clear(); sInvokes.Clear(); sDestroyQueue.Clear();
+            sObjects.Clear(); sNextFrame.Clear(); sCoroutines.Clear(); sInvokes.Clear(); sDestroyQueue.Clear();
             ActiveScene = ""; sBuilding = null;
             Time.Reset();
             Input.Reset();
@@ -146,6 +152,13 @@ namespace UnityEngine
             Time.Advance();
             Input.BeginFrame();
             SceneManager.RunPending();
+            var later = sNextFrame.ToList();
+            sNextFrame.Clear();
+            foreach (Action a in later)
+            {
+                try { a(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
             var all = Behaviours();
             foreach (var b in all)
                 if (!b.mStarted && Runs(b)) { b.mStarted = true; Send(b, "Start"); }

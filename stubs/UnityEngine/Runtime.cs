@@ -61,6 +61,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return sFrame.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return sDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !sFrame.Contains(key) && sPrevious.Contains(key); }
+        public static string[] GetJoystickNames() { return new string[0]; }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
@@ -163,6 +164,25 @@ namespace UnityEngine
             return Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
         }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
+    }
+
+    public static class Cursor { public static bool visible { get; set; } = true; }
+
+    public class TextAsset : Object
+    {
+        public TextAsset(string text) { this.text = text; }
+        public string text { get; }
+    }
+
+    public static class Resources
+    {
+        /// <summary>Loads a text asset from the Resources folder that ships beside the game.</summary>
+        public static T Load<T>(string path) where T : Object
+        {
+            string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt");
+            if (typeof(T) != typeof(TextAsset) || !System.IO.File.Exists(file)) return null;
+            return (T)(Object)new TextAsset(System.IO.File.ReadAllText(file)) { name = Path.GetFileName(path) };
+        }
     }
 
     public static class Screen
