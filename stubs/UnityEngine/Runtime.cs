@@ -176,9 +176,15 @@ namespace UnityEngine
 
     public static class Resources
     {
-        /// <summary>Loads a text asset from the Resources folder that ships beside the game.</summary>
+        static readonly Dictionary<string, Object> sAssets = new Dictionary<string, Object>();
+
+        /// <summary>The host puts an asset (a prefab) where a Resources folder would hold it.</summary>
+        public static void Register(string path, Object asset) { sAssets[path] = asset; }
+
+        /// <summary>A registered asset, or a text asset from the Resources folder that ships beside the game.</summary>
         public static T Load<T>(string path) where T : Object
         {
+            if (sAssets.TryGetValue(path, out Object asset)) return asset as T;
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt");
             if (typeof(T) != typeof(TextAsset) || !System.IO.File.Exists(file)) return null;
             return (T)(Object)new TextAsset(System.IO.File.ReadAllText(file)) { name = Path.GetFileName(path) };
