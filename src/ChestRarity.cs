@@ -5,4 +5,5 @@ public enum ChestRarity : int
     Silver = 2,
     Gold = 3,
     Diamond = 4,
+    Free = 5,
 }

@@ -11,15 +11,13 @@ public class DailyObjective
     public enum ObjectiveType
     {
         KillEnemies,
-        KillEnemy,
         KillWithWeapon,
         KillWithSkin,
-        Damage,
     }
 
     public ObjectiveType Type;
     /// <summary>
-    /// The enemy, weapon or skin that the quest names; unused for KillEnemies and Damage.
+    /// The weapon or skin that the quest names; unused for KillEnemies.
     /// </summary>
     public string Target;
     public DailyDifficulty Difficulty;
@@ -28,20 +26,47 @@ public class DailyObjective
     public int Reward;
 
     /// <summary>
+    /// A new quest: easy ones ask for kills, medium ones kills with a weapon the player holds, hard
+    /// ones kills in a skin the player holds.
+    /// </summary>
+    public static DailyObjective Create(DailyDifficulty difficulty)
+    {
+        DailyObjective daily = new DailyObjective { Difficulty = difficulty };
+        PlayerData.InventoryData inventory = PlayerData.Get.Inventory;
+        if (difficulty == DailyDifficulty.Medium && inventory.Weapons.Count > 0)
+        {
+            daily.Type = ObjectiveType.KillWithWeapon;
+            daily.Target = inventory.Weapons[UnityEngine.Random.Range(0, inventory.Weapons.Count)].Name;
+            daily.Value = 15;
+            daily.Reward = 10;
+        }
+        else if (difficulty == DailyDifficulty.Hard && inventory.Skins.Count > 0)
+        {
+            daily.Type = ObjectiveType.KillWithSkin;
+            daily.Target = inventory.Skins[UnityEngine.Random.Range(0, inventory.Skins.Count)].Name;
+            daily.Value = 40;
+            daily.Reward = 20;
+        }
+        else
+        {
+            daily.Type = ObjectiveType.KillEnemies;
+            daily.Value = 10;
+            daily.Reward = 5;
+        }
+        return daily;
+    }
+
+    /// <summary>
     /// The current game's gain for this quest.
     /// </summary>
     public int GetGameValue()
     {
         switch (Type)
         {
-            case ObjectiveType.KillEnemy:
-                return GameData.Get.GetValueSpecificEnemy(Target);
             case ObjectiveType.KillWithWeapon:
                 return GameData.Get.GetValueSpecificWeapon(Target);
             case ObjectiveType.KillWithSkin:
                 return GameData.Get.GetValueSpecificSkin(Target);
-            case ObjectiveType.Damage:
-                return (int)GameData.Get.DamageCount;
             default:
                 return GameData.Get.GetEnemiesKilled();
         }

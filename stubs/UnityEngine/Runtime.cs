@@ -166,6 +166,14 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
     }
 
+    /// <summary>JSON of an object's public fields and properties.</summary>
+    public static class JsonUtility
+    {
+        static readonly JsonSerializerOptions sOptions = new JsonSerializerOptions { IncludeFields = true };
+        public static string ToJson(object obj) { return obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), sOptions); }
+        public static T FromJson<T>(string json) { return string.IsNullOrEmpty(json) ? default(T) : JsonSerializer.Deserialize<T>(json, sOptions); }
+    }
+
     public static class Cursor { public static bool visible { get; set; } = true; }
 
     public class TextAsset : Object
