@@ -12,4 +12,9 @@ public enum AvatarType
 	/// Avatar that can move around.
 	/// </summary>
 	PartyAvatar = 1,
+
+	/// <summary>
+	/// Avatar that shows whether its player is ready.
+	/// </summary>
+	Ready = 2,
 }

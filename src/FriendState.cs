@@ -18,4 +18,9 @@ public enum FriendState
     Playing = 6,
     Request = 7,
     RecentlyPlayed = 8,
+
+    /// <summary>
+    /// In a room that friends can join; the status message holds room, region, map, mode and team.
+    /// </summary>
+    ReadyInRoom = 9,
 }

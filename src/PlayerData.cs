@@ -243,7 +243,7 @@ public class PlayerData : MonoBehaviour
     {
         Currencies.Medals += amount;
         RaiseMedals(amount, false);
-        if (IsGuest && PlayFabServer.Get.IsLoggedIn())
+        if (PlayFabServer.Get.IsLoggedIn())
         {
             PlayFabServer.Get.AddCurrency("MD", amount);
         }

@@ -181,10 +181,10 @@ public class RewardChestFX : MonoBehaviour
     private RewardFxPrefab GetFx(RewardType type, RewardRarity rarity)
     {
         // The order of Fxs is fixed: 0 common weapon, 1 rare weapon, 2 epic weapon and skin, 3
-        // gold, 4 gems, 5 legendary weapon. Any other type returns null.
+        // medals, 4 gems, 5 legendary weapon. Any other type returns null.
         switch (type)
         {
-            case RewardType.Gold:
+            case RewardType.Medals:
             {
                 return Fxs[3];
             }

@@ -273,6 +273,9 @@ public static class PhotonNetwork
         return go;
     }
 
+    /// <summary>This client is the only one, so it stays the master.</summary>
+    public static bool SetMasterClient(PhotonPlayer masterClientPlayer) { return inRoom && masterClientPlayer == player; }
+
     public static void Destroy(GameObject target) { if (target) { sViews.RemoveAll(v => !v || v.gameObject == target); UnityEngine.Object.Destroy(target); } }
     public static void Destroy(PhotonView target) { if (target) Destroy(target.gameObject); }
 

@@ -307,6 +307,11 @@ namespace UnityEngine
         {
             return SphereCast(ray.origin, radius, ray.direction, out hit, maxDistance, layerMask, q);
         }
+        public static bool SphereCast(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
+            QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        {
+            return SphereCast(ray.origin, radius, ray.direction, out _, maxDistance, layerMask, q);
+        }
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = ~0, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         {
             return Colliders().Where(c => Accepts(c, layerMask, q) && (Closest(c, position) - position).magnitude <= radius).ToArray();
