@@ -115,6 +115,7 @@ public class PlayFabServer : MonoBehaviour
         PlayFabId = result.PlayFabId;
 
         PlayerData data = PlayerData.Get;
+        data.NewAccount();
         data.UserId = result.PlayFabId;
         data.CustomId = customId;
         data.IsGuest = guest;
@@ -238,6 +239,14 @@ public class PlayFabServer : MonoBehaviour
         {
             PlayerData.Get.EnsureDailies();
             PlayerData.Get.Logged();
+            if (MenuManager.Get != null)
+            {
+                MenuManager.Get.EnableWaitingPanel(false);
+            }
+            if (ShopMenu.Get != null)
+            {
+                ShopMenu.Get.RefreshUserOffers();
+            }
         }
 
         if (AchievementsReceived != null)
@@ -522,7 +531,7 @@ public class PlayFabServer : MonoBehaviour
     /// </summary>
     public void OpenFreeChestWithKey(string chestId, string keyId)
     {
-        PlayFabClientAPI.PurchaseItem(new PurchaseItemRequest { StoreId = STORE_ID, ItemId = "DailyChest", VirtualCurrency = "DC", Price = 1 },
+        PlayFabClientAPI.PurchaseItem(new PurchaseItemRequest { StoreId = "Daily", ItemId = "DailyChest", VirtualCurrency = "DC", Price = 1 },
             result => Unlock(chestId, result.Items[0].ItemInstanceId, keyId), OnError);
     }
 

@@ -106,6 +106,7 @@ public class PlayerController : Character
         if (MyPhotonView.isMine && !IsIA)
         {
             Game.Get.MyPlayer = this;
+            Game.Get.BlockInput(false);
             PlayerData.Get.Currencies.TemporaryMedals = 0;
         }
     }

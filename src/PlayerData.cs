@@ -183,6 +183,19 @@ public class PlayerData : MonoBehaviour
     }
 
     /// <summary>
+    /// Another account logs in: what was known of the last one goes, until its data is loaded.
+    /// </summary>
+    public void NewAccount()
+    {
+        DataLoaded = false;
+        MyUserData = new UserData();
+        StatsData = new PlayerStatsData();
+        CurrentDailyRewardInfo = new DailyRewardInfo();
+        mWeaponLevels = new Dictionary<string, int>();
+        GameData.Get.Dailies = new List<DailyObjective>();
+    }
+
+    /// <summary>
     /// The backend has logged the player in and loaded the data: the menus may show it.
     /// </summary>
     public void Logged()

@@ -26,6 +26,11 @@ namespace UnityEngine
 
         static List<Action> sNextFrame = new List<Action>();
 
+        static List<(float time, Action action)> sTimers = new List<(float, Action)>();
+
+        /// <summary>Runs an action once that many seconds of game time have passed.</summary>
+        public static void After(float seconds, Action action) { sTimers.Add((Time.time + seconds, action)); }
+
         /// <summary>Runs an action at the start of the next frame, as a service's answer that
         /// arrives a frame later.</summary>
         public static void NextFrame(Action action) { sNextFrame.Add(action); }
@@ -35,7 +40,7 @@ namespace UnityEngine
         /// <summary>Clears the whole world, for a test that starts afresh.</summary>
         public static void Reset()
         {
-            sObjects.Clear(); sNextFrame.Clear(); sCoroutines.Clear(); sInvokes.Clear(); sDestroyQueue.Clear();
+            sObjects.Clear(); sNextFrame.Clear(); sTimers.Clear(); sCoroutines.Clear(); sInvokes.Clear(); sDestroyQueue.Clear();
             ActiveScene = ""; sBuilding = null;
             Time.Reset();
             Input.Reset();
@@ -166,6 +171,12 @@ namespace UnityEngine
             Physics.Simulate(sObjects.Where(g => g.activeInHierarchy).ToList());
             foreach (var b in all) if (b.mStarted && Runs(b)) Send(b, "Update");
             RunInvokes();
+            foreach (var t in sTimers.Where(t => t.time <= Time.time + 1e-4f).ToList())
+            {
+                sTimers.Remove(t);
+                try { t.action(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
             RunCoroutines();
             foreach (var b in all) if (b.mStarted && Runs(b)) Send(b, "LateUpdate");
             FlushDestroy(false);

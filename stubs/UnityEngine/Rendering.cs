@@ -47,10 +47,33 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> mParameters = new Dictionary<string, object>();
+        [System.NonSerialized] public List<(string state, float time, string function, object argument, GameObject receiver)> Events = new List<(string, float, string, object, GameObject)>();
         public float speed = 1f;
         /// <summary>The last state that Play asked for.</summary>
         public string CurrentState { get; private set; }
-        public void Play(string state, int layer = -1, float normalizedTime = 0f) { CurrentState = state; }
+
+        /// <summary>An event of a state's clip, as the editor sets it: the function that the clip
+        /// calls at that time, on the receiver (the animator's object by default).</summary>
+        public void AddEvent(string state, float time, string function, object argument = null, GameObject receiver = null)
+        {
+            Events.Add((state, time, function, argument, receiver));
+        }
+
+        public void Play(string state, int layer = -1, float normalizedTime = 0f)
+        {
+            CurrentState = state;
+            foreach (var e in Events)
+            {
+                if (e.state != state) continue;
+                var ev = e;
+                Engine.After(ev.time, () =>
+                {
+                    GameObject target = ev.receiver ?? gameObject;
+                    if (this && CurrentState == state && target && target.activeInHierarchy)
+                        target.SendMessage(ev.function, ev.argument, SendMessageOptions.DontRequireReceiver);
+                });
+            }
+        }
         public void SetBool(string name, bool value) { mParameters[name] = value; }
         public bool GetBool(string name) { return mParameters.TryGetValue(name, out object v) && (bool)v; }
         public void SetTrigger(string name) { mParameters[name] = true; }
