@@ -131,6 +131,8 @@ public static class MainScene
         weapons = Toggle("WeaponsToggle", bar, group, on => manager.GoToWeapons(weapons));
         shop = Toggle("ShopToggle", bar, group, on => manager.GoToShop(shop));
         leaderboards = Toggle("LeaderboardsToggle", bar, group, on => manager.GoToLeaderboards(leaderboards));
+        Counter("Gems", bar, UICounter.CurrencyType.Gems);
+        Counter("Medals", bar, UICounter.CurrencyType.Medals);
     }
 
     static void MainScreen(MenuManager manager, Transform screen)
@@ -144,8 +146,6 @@ public static class MainScene
         PlayerSlot slot = Add<PlayerSlot>("PlayerSlot", screen);
         slot.Level = Text("Level", slot.transform);
         slot.XpNeeded = new List<int> { 100, 200, 350, 500, 700, 900, 1200, 1500, 1900, 2400, 3000, 3700, 4500, 5500 };
-        Counter("Gems", screen, UICounter.CurrencyType.Gems);
-        Counter("Medals", screen, UICounter.CurrencyType.Medals);
 
         TopBar top = Add<TopBar>("TopBar", screen);
         MainMenu main = Add<MainMenu>("ChestButton", screen);

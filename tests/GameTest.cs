@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using PlayFab;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -13,23 +14,55 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
-        Engine.Reset();
+        Reset();
         Application.persistentDataPath = DataPath;
+    }
+
+    static void Reset()
+    {
+        Engine.Reset();
+        PhotonNetwork.Reset();
+        ChatClient.DisconnectAll();
+        PlayFabClientAPI.ForgetAllCredentials();
         Scenes.Register();
     }
 
-    /// <summary>Loads a scene as the host loads Main, and runs its first frame.</summary>
-    protected void Start(string scene = "Main")
+    /// <summary>Loads a scene as the host loads Main, and runs its first frames.</summary>
+    protected void Start(string scene = "Main", float seconds = 0.5f)
     {
         SceneManager.LoadScene(scene);
         Engine.Step();
+        Engine.Run(seconds);
+    }
+
+    /// <summary>Quits and starts the game again on the same data folder.</summary>
+    protected void Restart()
+    {
+        Reset();
+        Start();
+    }
+
+    /// <summary>Runs the player's commands, one a line, as the host reads them.</summary>
+    protected static void Play(string commands)
+    {
+        foreach (string line in commands.Split('\n')) Commands.Run(line);
+    }
+
+    /// <summary>A player who has done the tutorial, as the cookie of an earlier start records it.</summary>
+    protected static void TutorialDone()
+    {
+        PlayerData.CookieData cookie = DataAccess.LoadCookie();
+        cookie.TutorialCompleted = true;
+        DataAccess.SaveCookie(cookie);
     }
 
     protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
+    protected static string Screen() { return Commands.Show(); }
+
     public virtual void Dispose()
     {
-        Engine.Reset();
+        Reset();
         if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
     }
 }

@@ -172,14 +172,13 @@ public static class PhotonNetwork
         return true;
     }
 
+    /// <summary>Back on the master server; a disconnect before the answer comes cancels it.</summary>
     static void ToMaster()
     {
-        if (autoJoinLobby)
-        {
-            insideLobby = true;
-            Answer("OnJoinedLobby");
-        }
-        else Answer("OnConnectedToMaster");
+        insideLobby = autoJoinLobby;
+        string callback = autoJoinLobby ? "OnJoinedLobby" : "OnConnectedToMaster";
+        if (sOffline) Deliver(callback, new object[0]);
+        else Engine.NextFrame(() => { if (connected && !inRoom) Deliver(callback, new object[0]); });
     }
 
     public static void Disconnect()

@@ -40,6 +40,12 @@ namespace UnityEngine
         /// <summary>Clears the whole world, for a test that starts afresh.</summary>
         public static void Reset()
         {
+            // What the last world held is gone, as after quitting: its singletons compare to null.
+            foreach (GameObject g in sObjects)
+            {
+                foreach (Component c in g.Components) c.mDestroyed = true;
+                g.mDestroyed = true;
+            }
             sObjects.Clear(); sNextFrame.Clear(); sTimers.Clear(); sCoroutines.Clear(); sInvokes.Clear(); sDestroyQueue.Clear();
             ActiveScene = ""; sBuilding = null;
             Time.Reset();
