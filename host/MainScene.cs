@@ -164,21 +164,6 @@ public static class MainScene
         News news = Add<News>("News", screen);
         news.NewsText = Text("NewsText", news.transform);
 
-        UIDailyMission dailies = Add<UIDailyMission>("Dailies", screen);
-        dailies.UIDailys = new List<UIDailyQuest>();
-        for (int i = 0; i < 3; i++)
-        {
-            UIDailyQuest quest = Add<UIDailyQuest>("Daily" + (i + 1), dailies.transform);
-            quest.DailyQuest = Text("Quest", quest.transform);
-            quest.DailyReward = Text("Reward", quest.transform);
-            quest.Delay = 1;
-            dailies.UIDailys.Add(quest);
-        }
-        dailies.DailyPanelCompleted = Add<UIDailyCompleted>("DailyCompleted", dailies.transform);
-        Button("Next", dailies.DailyPanelCompleted.transform, dailies.DailyPanelCompleted.NextDaily);
-        dailies.DailyPanelCompleted.gameObject.SetActive(false);
-        dailies.ExitButton = Button("CloseDailies", dailies.transform, () => dailies.ExitButton.SetActive(false)).gameObject;
-
         Tutorial tutorial = Add<Tutorial>("Tutorial", screen);
         tutorial.gameObject.AddComponent<Image>();
     }
@@ -344,6 +329,33 @@ public static class MainScene
         results.WatchAd.Gems = 5;
         Button("Watch Ad", results.WatchAd.transform, results.WatchAd.WatchVideo);
         Button("Try Weapon", results.TryWeapon.transform, results.OnClickVideo);
+        // The daily quests count this game's kills once the player opens them.
+        UIDailyMission dailies = Add<UIDailyMission>("Dailies", screen);
+        dailies.UIDailys = new List<UIDailyQuest>();
+        for (int i = 0; i < 3; i++)
+        {
+            UIDailyQuest quest = Add<UIDailyQuest>("Daily" + (i + 1), dailies.transform);
+            quest.DailyQuest = Text("Quest", quest.transform);
+            quest.DailyReward = Text("Reward", quest.transform);
+            quest.Delay = 1;
+            dailies.UIDailys.Add(quest);
+        }
+        dailies.DailyPanelCompleted = Add<UIDailyCompleted>("DailyCompleted", dailies.transform);
+        foreach (UIDailyQuest quest in dailies.UIDailys)
+        {
+            // The completed clip opens the reward panel.
+            UIAnimNextDaily next = Add<UIAnimNextDaily>("CompletedAnim", quest.transform);
+            next.DailyPanelCompleted = dailies.DailyPanelCompleted;
+            quest.DailyCompletedAnim = next.gameObject.AddComponent<Animator>();
+            quest.DailyCompletedAnim.AddEvent("A_UI_DailyMissionCompleted", 0.5f, "ShowUIDailyCompleted");
+        }
+        Button("Next", dailies.DailyPanelCompleted.transform, dailies.DailyPanelCompleted.NextDaily);
+        dailies.DailyPanelCompleted.gameObject.SetActive(false);
+        dailies.ExitButton = Button("CloseDailies", dailies.transform, () => dailies.gameObject.SetActive(false)).gameObject;
+        Button("CountDailies", dailies.transform, dailies.UpdateDaily);
+        dailies.gameObject.SetActive(false);
+        Button("Dailies", screen, () => dailies.gameObject.SetActive(true));
+
         Button("Respawn", screen, results.OnClickRespawn);
         Button("Menu", screen, results.OnClickMenu);
     }
