@@ -1,0 +1,62 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MatchmakingTests : GameTest
+{
+    [Fact]
+    public void PlayConnectsFindsNoRoomCreatesOneJoinsTheLobbyAndSpawnsThePlayer()
+    {
+        TutorialDone();
+        Start();
+        Engine.Run(1);
+
+        Play("click Play\nwait 0.2");
+        Assert.True(PhotonNetwork.inRoom);
+        Assert.True(PhotonNetwork.isMasterClient);
+        Assert.True(Matchmaking.Get.IsCreator);
+        Assert.Equal(MenuManager.MenuType.Game, MenuManager.Get.CurrentMenu);
+        Assert.NotNull(LobbyRoom.Get.MyPlayer);
+        Assert.Same(LobbyRoom.Get.MyPlayer, PlayerData.Get.MyPlayer);
+        Assert.Equal(PlayerData.Get.Name, LobbyRoom.Get.MyPlayer.Nickname);
+
+        Play("wait 1.5");
+        PlayerController player = Game.Get.MyPlayer;
+        Assert.NotNull(player);
+        Assert.Same(LobbyRoom.Get.MyPlayer, player.LobbyPlayer);
+        Assert.Contains(SpawnManager.Get.PlayerSpawnPositions.Cast<Transform>(), t => (t.position - player.transform.position).magnitude < 1);
+        Assert.Equal(Game.GameState.Playing, Game.Get.State);
+
+        MenuManager.Get.LeaveRoom();
+        Engine.Run(0.5f);
+        Assert.False(PhotonNetwork.connected);
+        Assert.False(PhotonNetwork.inRoom);
+        Assert.Equal(MenuManager.MenuType.Main, MenuManager.Get.CurrentMenu);
+    }
+
+    [Fact]
+    public void RoomCarriesTheMmrTierOfTheLevelAndTheMap()
+    {
+        Start();
+        Engine.Run(1);
+        foreach (var (level, tier) in new[] { (2, 0), (3, 1), (6, 1), (7, 2) })
+        {
+            PlayerData.Get.MyCookieData.TutorialCompleted = true;
+            PlayerData.Get.StatsData.Level = level;
+            Play("click Play\nwait 0.2");
+            Room room = PhotonNetwork.room;
+            Assert.Equal(tier, room.CustomProperties["mmr"]);
+            Assert.Equal(DorvovioSceneManager.Get.SceneIndex, room.CustomProperties["map"]);
+            Assert.Equal(false, room.CustomProperties["highping"]);
+            Assert.Equal((byte)8, room.MaxPlayers);
+            Assert.True(room.IsOpen);
+            // Leaving as a player does: quit the match, skip the results, back to the menu.
+            Play("wait 1.5\nclick Pause\nclick Quit\nwait 2\nclick Menu\nwait 2.5\nclick Menu\nwait 0.5");
+        }
+
+        PlayerData.Get.MyCookieData.TutorialCompleted = false;
+        Play("click Play\nwait 0.2");
+
+        Assert.False(PhotonNetwork.room.IsOpen);
+    }
+}
