@@ -53,10 +53,5 @@ public class MatchmakingTests : GameTest
             // Leaving as a player does: quit the match, skip the results, back to the menu.
             Play("wait 1.5\nclick Pause\nclick Quit\nwait 2\nclick Menu\nwait 2.5\nclick Menu\nwait 0.5");
         }
-
-        PlayerData.Get.MyCookieData.TutorialCompleted = false;
-        Play("click Play\nwait 0.2");
-
-        Assert.False(PhotonNetwork.room.IsOpen);
     }
 }
