@@ -74,7 +74,8 @@ public static class GameScene
         ui.KilledBy = Add<UIKilledBy>("KilledBy", ui.GameCanvas.transform);
         ui.KilledBy.KilledByPrefab = Prefabs.KilledBy;
 
-        UIKillStreak streak = Add<UIKillStreak>("KillStreak", ui.GameCanvas.transform);
+        // Awake from the scene's start, so it hears the local player join.
+        UIKillStreak streak = Add<UIKillStreak>("KillStreak", Go("KillStreakCanvas", null, typeof(Canvas)).transform);
         streak.TextFields = new[] { Tmp("Streak", streak.transform) };
         streak.Score = Tmp("StreakScore", streak.transform);
 

@@ -234,6 +234,7 @@ public static class Prefabs
         GameObject body = Go("Body", go.transform, typeof(Animator));
         body.SetActive(false);
         T ia = go.AddComponent<T>();
+        ia.Team = 3;
         ia.Animator = go.AddComponent<Animator>();
         ia.Billboard = Go("Billboard", go.transform).transform;
         ia.LifeIngame = LifeBar(ia.Billboard);

@@ -35,6 +35,10 @@ public class PlayerController : Character
     public static Color[] sPlayerColors = { new Color(0.23f, 0.53f, 1f), Color.green, Color.yellow, new Color(1f, 0.24f, 0.23f) };
 
     public const int KILL_SCORE = 10;
+    /// <summary>
+    /// Teams 1 and 2 play team mode and the arena's enemies have their own; solo sides start here.
+    /// </summary>
+    public const int SOLO_TEAMS = 100;
 
     public Transform Legs;
     public Transform WeaponAnchor;
@@ -83,7 +87,8 @@ public class PlayerController : Character
         LobbyPlayer = LobbyRoom.Get.GetPlayerByViewId((int)data[0]);
         mSkin = (int)data[3];
         IsIA = (bool)data[4];
-        Team = (int)data[8];
+        // In solo (team 0) every player is a side of its own.
+        Team = (int)data[8] == 0 ? SOLO_TEAMS + MyPhotonView.viewID : (int)data[8];
         if (LobbyPlayer != null)
         {
             LobbyPlayer.Player = this;
@@ -251,7 +256,7 @@ public class PlayerController : Character
         float best = float.MaxValue;
         foreach (PlayerController p in Game.Get.Players)
         {
-            if (p == null || p == this || p.State != PlayerState.Alive || (Team != 0 && p.Team == Team))
+            if (p == null || p == this || p.State != PlayerState.Alive || p.Team == Team)
             {
                 continue;
             }

@@ -1,0 +1,162 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MatchTests : GameTest
+{
+    PlayerController StartMatch()
+    {
+        TutorialDone();
+        Start();
+        Engine.Run(1);
+        Play("click Play\nwait 2");
+        return Game.Get.MyPlayer;
+    }
+
+    [Fact]
+    public void PlayerMovesShootsABotDeadPicksUpAndDiesIntoTheResults()
+    {
+        PlayerController player = StartMatch();
+        Assert.Contains(SpawnManager.Get.PlayerSpawnPositions.Cast<Transform>(), t => (t.position - player.transform.position).magnitude < 1);
+        Assert.Contains("WeaponName: Pistol", Screen());
+
+        Vector3 start = player.transform.position;
+        Play("hold right 1");
+        Assert.True(player.transform.position.x - start.x > 40);
+
+        // A bot joins within 5 seconds; it is put to sleep in front of the player.
+        Play("wait 4");
+        PlayerController bot = LobbyRoom.Get.Players.First(p => p.IsIA).Player;
+        bot.Sleep(60);
+        bot.transform.position = player.transform.position + new Vector3(40, 0, 0);
+        player.transform.rotation = Quaternion.LookRotation(Vector3.right);
+
+        Play("hold fire 0.5");
+        Assert.True(bot.Shield < bot.MaxShield);
+        Assert.NotEqual("12", Find<UIWeaponGame>().AmmoCount.text);
+        for (int i = 0; i < 20 && bot.State == PlayerController.PlayerState.Alive; i++) Play("hold fire 0.5");
+        Assert.Equal(PlayerController.PlayerState.Dead, bot.State);
+        LobbyPlayer me = player.LobbyPlayer;
+        Assert.Equal(1, me.Stats.Kills);
+        Assert.Equal(PlayerController.KILL_SCORE, me.Stats.Score);
+        string screen = Screen();
+        Assert.Contains("Streak: Enemy killed", screen);
+        Assert.Contains("Text: " + me.Nickname + " > " + bot.LobbyPlayer.Nickname, screen);
+        Assert.Contains("Name: " + me.Nickname, screen);
+
+        GameObject pickup = PhotonNetwork.InstantiateSceneObject("DamageUp", player.transform.position, Quaternion.identity, 0, new object[] { -1 });
+        Play("wait 0.2");
+        Assert.False(pickup.activeSelf);
+        Assert.Equal(1.5f, player.Weapon.DamageMultiplier);
+
+        Play("click Dash");
+        Assert.True(player.DashRatio < 1);
+        Play("click Pause");
+        Assert.True(Game.Get.Paused);
+        Assert.True(Find<UIGameCamera>().PausePanel.enabled);
+        Play("click Resume");
+        Assert.False(Game.Get.Paused);
+
+        // Killed by the bot, back in the game: the results screen tells the game.
+        Play("wait 2");
+        bot = LobbyRoom.Get.Players.First(p => p.IsIA).Player;
+        Assert.Equal(PlayerController.PlayerState.Alive, bot.State);
+        player.Hit(bot, 500, Vector3.zero);
+        Play("wait 5");
+        Assert.Equal(MenuManager.MenuType.Results, MenuManager.Get.CurrentMenu);
+        screen = Screen();
+        Assert.Contains("Kills: 1", screen);
+        Assert.Contains("Score: 10", screen);
+        Assert.Contains("KilledBy: Killed by " + bot.LobbyPlayer.Nickname, screen);
+        Assert.Matches("ExperienceGain: \\+[1-9][0-9]*xp", screen);
+
+        Play("click Respawn\nwait 3\nclick Respawn\nwait 2");
+        Assert.NotNull(Game.Get.MyPlayer);
+        Assert.NotSame(player, Game.Get.MyPlayer);
+        Play("click Pause\nclick Quit\nwait 2\nclick Menu\nwait 3\nclick Menu\nwait 1");
+        Assert.Equal(MenuManager.MenuType.Main, MenuManager.Get.CurrentMenu);
+        Assert.False(PhotonNetwork.connected);
+    }
+
+    [Fact]
+    public void ShieldTakesDamageFirstSpawnProtectsAndZeroHpKillsForTheAttacker()
+    {
+        PlayerController player = StartMatch();
+        // Just spawned: no damage yet.
+        Assert.True(player.IsInvicible);
+        player.Hit(null, 30, Vector3.zero);
+        Assert.Equal(player.MaxShield, player.Shield);
+
+        Play("wait 4");
+        PlayerController bot = LobbyRoom.Get.Players.First(p => p.IsIA).Player;
+        bot.Sleep(60);
+        Play("wait 2.5");
+        float hp = bot.HP;
+
+        bot.Hit(player, 30, Vector3.zero);
+        Assert.Equal(bot.MaxShield - 30, bot.Shield);
+        Assert.Equal(hp, bot.HP);
+        bot.Hit(player, 30, Vector3.zero);
+        Assert.Equal(0, bot.Shield);
+        Assert.Equal(hp - 10, bot.HP);
+
+        bot.Immune = true;
+        bot.Hit(player, 1000, Vector3.zero);
+        Assert.Equal(hp - 10, bot.HP);
+        bot.Immune = false;
+
+        bot.Hit(player, 1000, Vector3.zero);
+        Assert.Equal(PlayerController.PlayerState.Dead, bot.State);
+        Assert.Equal(0, bot.HP);
+        Assert.Equal(1, player.LobbyPlayer.Stats.Kills);
+        Assert.Equal(player.LobbyPlayer.Nickname, bot.LobbyPlayer.Stats.Killer);
+        Assert.Equal(1, bot.LobbyPlayer.Stats.Deaths);
+        Assert.DoesNotContain(bot, Game.Get.Players);
+    }
+
+    [Fact]
+    public void PoolHandsBackAReleasedInstanceAndDestroysWhatItDidNotMake()
+    {
+        StartMatch();
+        GameObject prefab = Prefabs.Fx;
+        GameObject first = PoolManager.Get.GetObject(prefab);
+        PoolManager.Get.Release(first);
+        Assert.False(first.activeSelf);
+        GameObject again = PoolManager.Get.GetObject(prefab);
+        Assert.Same(first, again);
+        Assert.True(again.activeSelf);
+        Assert.NotSame(again, PoolManager.Get.GetObject(prefab));
+
+        PoolManager.Get.ReleaseDelayed(again, 1);
+        Play("wait 0.5");
+        Assert.True(again.activeSelf);
+        Play("wait 0.6");
+        Assert.False(again.activeSelf);
+
+        GameObject stranger = new GameObject("Stranger");
+        PoolManager.Get.Release(stranger);
+        Engine.Step();
+        Assert.True(stranger == null);
+    }
+
+    [Fact]
+    public void WeaponFiresOnceAFirePeriodAndReloadsWhenEmpty()
+    {
+        PlayerController player = StartMatch();
+        Weapon weapon = player.Weapon;
+        Assert.True(weapon.IsReady);
+        weapon.FireRPC(weapon.BulletAnchor.transform.position, Vector3.forward, PhotonNetwork.ServerTimestamp);
+        Assert.Equal(weapon.Config.Ammo - 1, weapon.Ammo);
+        Assert.False(weapon.IsReady);
+        Play("wait " + (weapon.Config.FirePeriod + 0.05f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Assert.True(weapon.IsReady);
+
+        while (weapon.Ammo > 0) weapon.FireRPC(weapon.BulletAnchor.transform.position, Vector3.forward, PhotonNetwork.ServerTimestamp);
+        Assert.True(weapon.Reloading);
+        Play("wait 1");
+        Assert.False(weapon.IsReady);
+        Play("wait 0.6");
+        Assert.False(weapon.Reloading);
+        Assert.Equal(weapon.Config.Ammo, weapon.Ammo);
+    }
+}
