@@ -60,6 +60,7 @@ public static class GameScene
         Button("Quit", ui.PausePanel.transform, ui.OnClickQuit);
         ui.PauseButton = Button("Pause", ui.GameCanvas.transform, () => Game.Get.Pause()).gameObject;
         Button("Dash", ui.GameCanvas.transform, () => Game.Get.Dash());
+        Button("Ultimate", ui.GameCanvas.transform, () => Game.Get.MyPlayer.UsePerk());
         ui.Reconnect = Go("ReconnectPanel", hud);
         Button("Disconnect", ui.Reconnect.transform, ui.OnClickDisconnect);
         ui.Reconnect.SetActive(false);
@@ -148,7 +149,7 @@ public static class GameScene
     }
 
     /// <summary>An arena: the enemy spawners with their squads, the pickup spawners and lava.</summary>
-    public static void Arena(string name, float enemyDelay)
+    public static void Arena(string name)
     {
         Transform arena = Go(name).transform;
         Transform spawners = Go("Spawners", arena).transform;
@@ -156,7 +157,7 @@ public static class GameScene
         {
             IASpawner spawner = Add<IASpawner>("Spawner" + i, spawners);
             spawner.transform.position = new Vector3(i == 0 ? -220 : 220, 0, 0);
-            spawner.Delay = enemyDelay;
+            spawner.Delay = 10;
             spawner.Cooldown = 15;
             spawner.MinPlayerDistance = 50;
             spawner.SpawnPositions = Go("Positions", spawner.transform).transform;

@@ -58,11 +58,56 @@ public static class Prefabs
 
         Skins = new List<Skin>
         {
-            new Skin { Name = "Brambo", Rarity = RewardRarity.Common },
-            new Skin { Name = "Cowboy", Rarity = RewardRarity.Common },
-            new Skin { Name = "Bulma", Rarity = RewardRarity.Rare },
-            new Skin { Name = "MIB", Rarity = RewardRarity.Epic },
-            new Skin { Name = "MRT", Rarity = RewardRarity.Epic },
+            new Skin { Name = "Brambo", Rarity = RewardRarity.Common, Perk = Perk("PerkBrambo", 8, go =>
+            {
+                PerkBrambo perk = go.AddComponent<PerkBrambo>();
+                perk.Rocket = Prefab("BramboRocket", r => { });
+                perk.Explosion = Fx;
+            }) },
+            new Skin { Name = "Cowboy", Rarity = RewardRarity.Common, Perk = Perk("PerkCowboy", 8, go =>
+            {
+                PerkCowboy perk = go.AddComponent<PerkCowboy>();
+                perk.Weapon = Weapons[0];
+                perk.HitFx = perk.SpawnGunFx = perk.BulletFx = Fx;
+                perk.CowboyTarget = Prefab("CowboyTarget", t => t.AddComponent<RectTransform>());
+            }) },
+            new Skin { Name = "Bulma", Rarity = RewardRarity.Rare, Perk = Perk("PerkBulma", 10, go =>
+            {
+                go.AddComponent<BoxCollider>().isTrigger = true;
+                go.AddComponent<PerkBulma>();
+            }) },
+            new Skin { Name = "MIB", Rarity = RewardRarity.Epic, Perk = Perk("PerkGrenade", 10, go =>
+            {
+                PerkGrenade perk = go.AddComponent<PerkGrenade>();
+                perk.Speed = 2;
+                perk.MinDistanceSpeed = 50;
+                perk.HeightFactor = 0.3f;
+                perk.ExplosionFX = Fx;
+                perk.Bomb = Prefab("MIBBomb", b =>
+                {
+                    b.AddComponent<BoxCollider>().isTrigger = true;
+                    PerkMIB mib = b.AddComponent<PerkMIB>();
+                    mib.Width = 60;
+                    mib.PropagationSpeed = 200;
+                    mib.Damage = 20;
+                    mib.HitEnemies = true;
+                    mib.enabled = false;
+                });
+            }) },
+            new Skin { Name = "MRT", Rarity = RewardRarity.Epic, Perk = Perk("PerkMRT", 12, go =>
+            {
+                GameObject unit = Prefab("MRTUnit", u =>
+                {
+                    Weapon w = u.AddComponent<Weapon>();
+                    w.Projectile = Weapons[0].GetComponent<Weapon>().Projectile;
+                    w.BulletAnchor = Go("BulletAnchor", u.transform, typeof(LineRenderer), typeof(LaserSight));
+                    MRTIA ia = u.AddComponent<MRTIA>();
+                    ia.Offset = 20;
+                    ia.LegsAnimator = u.AddComponent<Animator>();
+                    ia.Legs = Go("Legs", u.transform).transform;
+                });
+                go.AddComponent<PerkMRT>().Squad = new[] { unit, unit };
+            }) },
         };
 
         MedalGauge = Prefab("MedalGauge", go =>
@@ -144,6 +189,11 @@ public static class Prefabs
         });
 
         KilledBy = Prefab("KilledBy", go => Tmp("Text", go.transform));
+    }
+
+    static PerkConfig Perk(string name, float cooldown, System.Action<GameObject> build)
+    {
+        return new PerkConfig { Name = name, Prefab = Prefab(name, build), Cooldown = cooldown };
     }
 
     static GameObject Photon(string name, System.Action<GameObject> build)

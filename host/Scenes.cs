@@ -10,8 +10,8 @@ public static class Scenes
         SceneManager.Register("Main", MainScene.Build);
         SceneManager.Register("GamePVPMobile", GameScene.Build);
         SceneManager.Register("Arena01_Env", () => GameScene.Environment("Arena01"));
-        SceneManager.Register("Arena01", () => GameScene.Arena("Arena01", 10));
+        SceneManager.Register("Arena01", () => GameScene.Arena("Arena01"));
         SceneManager.Register("Arena02_Env", () => GameScene.Environment("Arena02"));
-        SceneManager.Register("Arena02", () => GameScene.Arena("Arena02", 20));
+        SceneManager.Register("Arena02", () => GameScene.Arena("Arena02"));
     }
 }

@@ -50,6 +50,7 @@ public class PlayerController : Character
     public float SpawnInvincibility = 2f;
     public float DeathDelay = 1.5f;
     public float BotFireRange = 150;
+    public float PerkRange = 100;
 
     public event Action<float, float, int> OnBuddyXp;
 
@@ -113,6 +114,17 @@ public class PlayerController : Character
             Game.Get.MyPlayer = this;
             Game.Get.BlockInput(false);
             PlayerData.Get.Currencies.TemporaryMedals = 0;
+        }
+    }
+
+    /// <summary>
+    /// The HUD is up by now: the ultimate takes the skin's perk.
+    /// </summary>
+    private void Start()
+    {
+        if (MyPhotonView.isMine && !IsIA && Ultimate.Get != null)
+        {
+            Ultimate.Get.Init(SkinsManager.Get.Skins[mSkin].Perk);
         }
     }
 
@@ -299,6 +311,30 @@ public class PlayerController : Character
         IsFiring = false;
     }
 
+    /// <summary>
+    /// The skin's perk, once the ultimate is ready, aimed PerkRange ahead.
+    /// </summary>
+    public void UsePerk()
+    {
+        PerkConfig perk = SkinsManager.Get.Skins[mSkin].Perk;
+        if (State != PlayerState.Alive || perk.Prefab == null || Ultimate.Get == null)
+        {
+            return;
+        }
+        if (!Ultimate.Get.IsReady)
+        {
+            Ultimate.Get.PlayNotReady();
+            return;
+        }
+
+        Vector3 start = WeaponAnchor.position;
+        GameObject go = PoolManager.Get.GetObject(perk.Prefab, transform.position, transform.rotation, string.Empty);
+        Perk effect = go.GetComponent<Perk>();
+        effect.IsLocal = MyPhotonView.isMine;
+        effect.Init(this, start, transform.position + PerkRange * transform.forward);
+        Ultimate.Get.Use();
+    }
+
     public void HideWeapon(bool hide)
     {
         if (mWeapon != null)
@@ -319,11 +355,11 @@ public class PlayerController : Character
 
     /// <summary>
     /// Only the owner of the player applies a hit; every client then takes the HP change. A
-    /// shield absorbs damage first.
+    /// shield absorbs damage first, and a player's own side does it no harm.
     /// </summary>
     public override void Hit(Character attacker, float damage, Vector3 bump, float stun = 0f)
     {
-        if (State != PlayerState.Alive || HP <= 0 || Immune || IsInvicible || !MyPhotonView.isMine)
+        if (State != PlayerState.Alive || HP <= 0 || Immune || IsInvicible || !MyPhotonView.isMine || (attacker != null && attacker.Team == Team))
         {
             return;
         }

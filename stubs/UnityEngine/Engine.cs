@@ -49,6 +49,7 @@ namespace UnityEngine
             sObjects.Clear(); sNextFrame.Clear(); sTimers.Clear(); sCoroutines.Clear(); sInvokes.Clear(); sDestroyQueue.Clear();
             ActiveScene = ""; sBuilding = null;
             Time.Reset();
+            Random.InitState(0);
             Input.Reset();
             Physics.Reset();
             SceneManager.Reset();
