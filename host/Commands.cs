@@ -1,6 +1,7 @@
 // The player's input, one command a line:
 //   click NAME          clicks the button or toggle of the object NAME that is on screen
 //   pick NAME INDEX     chooses the value INDEX of the dropdown NAME
+//   type NAME TEXT      types TEXT into the input field NAME
 //   key KEY             presses a key (Tab, Backspace, Escape, F, L, P, ...) for one frame
 //   hold KEY SECONDS    holds a key down: a direction (up, down, left, right) or fire
 //   wait SECONDS        lets the game run
@@ -39,6 +40,10 @@ public static class Commands
             case "pick":
                 int split = arg.LastIndexOf(' ');
                 Pick(arg.Substring(0, Math.Max(0, split)), int.Parse(arg.Substring(split + 1)));
+                break;
+            case "type":
+                string[] field = arg.Split(new[] { ' ' }, 2);
+                Type(field[0], field.Length > 1 ? field[1] : "");
                 break;
             case "key":
                 Input.Press(Key(arg));
@@ -105,6 +110,14 @@ public static class Commands
         if (s == null) { Debug.LogWarning("Nothing to click named " + name); return false; }
         if (s is Button b) b.onClick.Invoke();
         else if (s is Toggle t) t.isOn = t.group != null || !t.isOn;
+        return true;
+    }
+
+    public static bool Type(string name, string text)
+    {
+        InputField f = Controls().OfType<InputField>().FirstOrDefault(c => c.name == name);
+        if (f == null) { Debug.LogWarning("No input field named " + name); return false; }
+        f.text = text;
         return true;
     }
 

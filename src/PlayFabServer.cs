@@ -211,7 +211,14 @@ public class PlayFabServer : MonoBehaviour
             }, OnLoadError);
             PlayFabClientAPI.GetUserData(new GetUserDataRequest { PlayFabId = PlayFabId }, result =>
             {
-                PlayerData.Get.SetUserData(result.Data.ToDictionary(p => p.Key, p => p.Value.Value));
+                Dictionary<string, string> data = result.Data.ToDictionary(p => p.Key, p => p.Value.Value);
+                // The daily offers were last drawn when their record was last written.
+                UserDataRecord offers;
+                if (result.Data.TryGetValue("FirstOffer", out offers))
+                {
+                    data["LastUpdate"] = offers.LastUpdated.ToString("o");
+                }
+                PlayerData.Get.SetUserData(data);
                 Loaded();
             }, OnLoadError);
             PlayFabClientAPI.GetFriendsList(new GetFriendsListRequest(), result =>

@@ -433,7 +433,7 @@ public class PlayerData : MonoBehaviour
         if (data.TryGetValue("IAP", out value)) d.IAP = value;
         if (data.TryGetValue("ImageURL", out value)) d.ImageURL = value;
         if (data.TryGetValue("LastTryWeapon", out value)) d.LastTryWeapon = DateTime.Parse(value);
-        if (data.TryGetValue("LastUpdate", out value)) d.LastUpdate = DateTime.Parse(value);
+        if (data.TryGetValue("LastUpdate", out value)) d.LastUpdate = DateTime.Parse(value, null, System.Globalization.DateTimeStyles.RoundtripKind);
         if (data.TryGetValue("LastVideo", out value)) d.LastVideo = DateTime.Parse(value);
         if (data.TryGetValue("FirstOffer", out value)) d.Offers[0] = int.Parse(value);
         if (data.TryGetValue("SecondOffer", out value)) d.Offers[1] = int.Parse(value);

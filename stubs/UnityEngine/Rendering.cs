@@ -44,10 +44,14 @@ namespace UnityEngine
 
     public class Light : Behaviour { public Color color = Color.white; public float intensity = 1f; }
 
-    public class Animator : Behaviour
+    /// <summary>Keeps its parameters and the state last played. A state's clip events fire at
+    /// their time while it plays; playing the state that plays already goes on with it, as in Unity,
+    /// and a deactivated animator is back at no state.</summary>
+    public class Animator : MonoBehaviour
     {
         readonly Dictionary<string, object> mParameters = new Dictionary<string, object>();
         [System.NonSerialized] public List<(string state, float time, string function, object argument, GameObject receiver)> Events = new List<(string, float, string, object, GameObject)>();
+        [System.NonSerialized] int mPlay;
         public float speed = 1f;
         /// <summary>The last state that Play asked for.</summary>
         public string CurrentState { get; private set; }
@@ -59,9 +63,11 @@ namespace UnityEngine
             Events.Add((state, time, function, argument, receiver));
         }
 
-        public void Play(string state, int layer = -1, float normalizedTime = 0f)
+        public void Play(string state, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
+            if (state == CurrentState && float.IsNegativeInfinity(normalizedTime)) return;
             CurrentState = state;
+            int play = ++mPlay;
             foreach (var e in Events)
             {
                 if (e.state != state) continue;
@@ -69,11 +75,18 @@ namespace UnityEngine
                 Engine.After(ev.time, () =>
                 {
                     GameObject target = ev.receiver ?? gameObject;
-                    if (this && CurrentState == state && target && target.activeInHierarchy)
+                    if (this && mPlay == play && target && target.activeInHierarchy)
                         target.SendMessage(ev.function, ev.argument, SendMessageOptions.DontRequireReceiver);
                 });
             }
         }
+
+        void OnDisable()
+        {
+            CurrentState = null;
+            mPlay++;
+        }
+
         public void SetBool(string name, bool value) { mParameters[name] = value; }
         public bool GetBool(string name) { return mParameters.TryGetValue(name, out object v) && (bool)v; }
         public void SetTrigger(string name) { mParameters[name] = true; }
