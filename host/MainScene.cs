@@ -12,8 +12,6 @@ using static Build;
 
 public static class MainScene
 {
-    public const string AnalyticsUrl = "http://127.0.0.1:8095/";
-
     public static void Build()
     {
         SocialManager social = Services();
@@ -84,7 +82,7 @@ public static class MainScene
 
         new GameObject("AchievementManager", typeof(AchievementManager));
         SocialManager social = new GameObject("SocialManager").AddComponent<SocialManager>();
-        new GameObject("AnalyticsEvents").AddComponent<AnalyticsEvents>().ServerUrl = AnalyticsUrl;
+        new GameObject("AnalyticsEvents").AddComponent<AnalyticsEvents>().ServerUrl = UnityEngine.Analytics.AnalyticsServer.Url;
         new GameObject("Matchmaking", typeof(Matchmaking));
         new GameObject("Login", typeof(Login));
 

@@ -8,6 +8,7 @@ public static class Program
 {
     public static void Main()
     {
+        UnityEngine.Analytics.AnalyticsServer.Start();
         Scenes.Register();
         SceneManager.LoadScene("Main");
         Engine.Step();

@@ -350,8 +350,19 @@ public class AchievementManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The player's part of an achievement goes to the user data "Achievements" as
+    /// "id:count:claimed", beside the other entries, the form PlayFabServer puts back after the
+    /// title's row for AchievementData.Init.
+    /// </summary>
     private void SaveAchievement(AchievementData acv)
     {
+        string id = acv.AcvId.ToString();
+        List<string> entries = PlayerData.Get.MyUserData.Achievements.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
+            .Where(e => e.Split(':')[0] != id).ToList();
+        entries.Add(id + ":" + acv.Count + ":" + acv.Claimed);
+        PlayerData.Get.MyUserData.Achievements = string.Join(";", entries);
+        PlayFabServer.Get.UpdateUserData(new Dictionary<string, string> { { "Achievements", PlayerData.Get.MyUserData.Achievements } });
     }
 
     private void OnAchievementsReceived(List<string> achievements)

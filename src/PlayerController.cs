@@ -475,6 +475,14 @@ public class PlayerController : Character
         Game.Get.RemovePlayer(this);
         if (MyPhotonView.isMine)
         {
+            if (!IsIA && AnalyticsEvents.Get != null)
+            {
+                AnalyticsEvents.Get.LogMatchEndedEvent(GetMatchParameters(), PlayerData.Get.Currencies.TemporaryMedals);
+                foreach (WeaponStat stat in mWeaponStats.Values)
+                {
+                    AnalyticsEvents.Get.LogWeaponStat(stat);
+                }
+            }
             StartCoroutine(RemoveAfterDeath());
         }
     }
@@ -597,10 +605,5 @@ public class PlayerController : Character
             stats.Score.ToString(), stats.Kills.ToString(), stats.TopPosition.ToString(), shots.ToString(), hits.ToString(),
             hitsPlayers.ToString(), ((int)(Time.realtimeSinceStartup - stats.StartTime)).ToString(), mSkin.ToString(),
         };
-    }
-
-    public IEnumerable<WeaponStat> WeaponStats
-    {
-        get { return mWeaponStats.Values; }
     }
 }
