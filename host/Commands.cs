@@ -3,7 +3,8 @@
 //   pick NAME INDEX     chooses the value INDEX of the dropdown NAME
 //   type NAME TEXT      types TEXT into the input field NAME
 //   key KEY             presses a key (Tab, Backspace, Escape, F, L, P, ...) for one frame
-//   hold KEY SECONDS    holds a key down: a direction (up, down, left, right) or fire
+//   hold KEY SECONDS    holds a key down: a direction (up, down, left, right), fire, or an aim
+//                       (aim-up, aim-down, aim-left, aim-right), which fires that way
 //   wait SECONDS        lets the game run
 //   show                prints the names of the clickable objects and the texts on screen
 //   quit                ends the game
@@ -22,6 +23,7 @@ public static class Commands
     {
         { "up", KeyCode.UpArrow }, { "down", KeyCode.DownArrow }, { "left", KeyCode.LeftArrow }, { "right", KeyCode.RightArrow },
         { "fire", KeyCode.Mouse0 },
+        { "aim-up", KeyCode.I }, { "aim-down", KeyCode.K }, { "aim-left", KeyCode.J }, { "aim-right", KeyCode.L },
     };
 
     /// <summary>Runs one command; false when the player quits.</summary>

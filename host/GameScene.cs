@@ -31,6 +31,8 @@ public static class GameScene
         Vector3[] points = { new Vector3(-150, 0, -150), new Vector3(150, 0, -150), new Vector3(-150, 0, 150), new Vector3(150, 0, 150), new Vector3(0, 0, -200), new Vector3(0, 0, 200) };
         for (int i = 0; i < points.Length; i++) Go("Spawn" + i, spawns.PlayerSpawnPositions).transform.localPosition = points[i];
 
+        spawns.GameTutorial = Tutorial(spawns.transform);
+
         GameObject camera = Go("GameCamera", null, typeof(Camera), typeof(Colorful.FastVignette));
         camera.tag = "MainCamera";
         camera.GetComponent<Camera>().enabled = false;
@@ -45,6 +47,29 @@ public static class GameScene
                 pathfind.Nodes.Add(new Node(new Vector2(x, z), 70));
 
         game.Joysticks = Hud(game);
+    }
+
+    /// <summary>The first launch's match: move to the arrow, dash to it, take a weapon and shoot
+    /// the target; its objects appear with the step.</summary>
+    static GameTutorial Tutorial(Transform parent)
+    {
+        GameTutorial tutorial = Add<GameTutorial>("GameTutorial", parent);
+        tutorial.enabled = false;
+        tutorial.SpawnTransform = Go("TutorialSpawn", tutorial.transform).transform;
+        tutorial.SpawnTransform.position = new Vector3(0, 0, -250);
+        tutorial.TutorialEnv = Go("TutorialEnv", tutorial.transform);
+        tutorial.TutorialEnv.SetActive(false);
+        tutorial.Arrow = Go("Arrow", tutorial.transform);
+        tutorial.Arrow.SetActive(false);
+        tutorial.TutorialPrefab = Prefabs.TutorialStep;
+        tutorial.Steps = new[]
+        {
+            new GameTutorialStep { Name = "Move", Position = new Vector3(0, 0, -200), Anim = TutorialAnim.Move, BlockFire = true },
+            new GameTutorialStep { Name = "Dash", Position = new Vector3(0, 0, -150), Anim = TutorialAnim.Dash, BlockFire = true },
+            new GameTutorialStep { Name = "Weapon", Position = new Vector3(-60, 0, -150), DestroyTarget = true, SceneObject = "WeaponPickup", BlockFire = true },
+            new GameTutorialStep { Name = "Shoot", Position = new Vector3(60, 0, -150), DestroyTarget = true, SceneObject = "TutorialTarget", Anim = TutorialAnim.Shoot },
+        };
+        return tutorial;
     }
 
     static ReplaceJoystick[] Hud(Game game)
@@ -124,7 +149,12 @@ public static class GameScene
         area.Joystick = Add<RectTransform>(name + "Joystick", area.transform);
         area.Joystick.sizeDelta = new Vector2(200, 200);
         ETCJoystick joystick = area.Joystick.gameObject.AddComponent<ETCJoystick>();
-        joystick.enableKeySimulation = !right;
+        if (right)
+        {
+            // The keys I, J, K and L aim, as the aim joystick's key simulation.
+            joystick.axisX = new ETCAxis { positivekey = KeyCode.L, negativekey = KeyCode.J };
+            joystick.axisY = new ETCAxis { positivekey = KeyCode.I, negativekey = KeyCode.K };
+        }
         return area;
     }
 

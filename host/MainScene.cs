@@ -34,6 +34,7 @@ public static class MainScene
         manager.QuitPopup = Screen("QuitPopup", menu, false);
         Button("Quit", manager.QuitPopup.transform, () => { manager.Quit(); Application.Quit(); });
         manager.OptionsMenu = Screen("OptionsMenu", menu, false);
+        Regions(menu);
         manager.MapDropdown = Dropdown("MapDropdown", menu, new List<string> { "Arena 1", "Arena 2" }, manager.OnClickChangeMap);
         manager.ModeDropdown = Dropdown("ModeDropdown", menu, new List<string> { "Solo", "Buddy", "Team" }, manager.OnClickChangeMode);
 
@@ -108,6 +109,17 @@ public static class MainScene
         GameObject camera = Go("UI3DCamera", null, typeof(Camera), typeof(AudioListener), typeof(Animator));
         ui3DCamera = camera.GetComponent<Animator>();
         chestCamera = Go("ChestBackgroundCamera", null, typeof(Camera)).GetComponent<Camera>();
+    }
+
+    /// <summary>The region popup, shown at start: choosing one before the tutorial plays it offline.</summary>
+    static void Regions(Transform menu)
+    {
+        GameObject popup = Go("RegionsPopup", menu);
+        foreach (CloudRegionCode region in new[] { CloudRegionCode.eu, CloudRegionCode.us, CloudRegionCode.asia })
+        {
+            Button("Region " + region, popup.transform, () => Matchmaking.Get.ChooseRegion((int)region));
+        }
+        UnityEngine.Object.FindObjectOfType<Matchmaking>().RegionsPopup = popup;
     }
 
     static Dropdown Dropdown(string name, Transform parent, List<string> options, Action<Dropdown> onChange)

@@ -145,6 +145,20 @@ public static class Prefabs
             ia.Score = 10;
         });
 
+        Photon("TutorialTarget", go =>
+        {
+            go.layer = LayerMask.NameToLayer("Box");
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            BoxCollider box = go.AddComponent<BoxCollider>();
+            box.center = new Vector3(0, 15, 0);
+            box.size = new Vector3(16, 30, 16);
+            box.isTrigger = true;
+            DestructibleObject target = go.AddComponent<DestructibleObject>();
+            target.MaxHP = 30;
+            target.Team = 3;
+            target.DeathFx = Fx;
+        });
+
         MenuMedal = Prefab("MenuMedal", go => { });
         MenuGem = Prefab("MenuGem", go => { });
         MenuSkin = Prefab("MenuSkin", go =>

@@ -115,6 +115,20 @@ public class Character : MonoBehaviour
     /// </summary>
     public virtual void Kill(string powerUpToDrop)
     {
+        PlayDeath(powerUpToDrop);
+
+        if (MyPhotonView == null)
+        {
+            Destroy(gameObject);
+        }
+        else if (MyPhotonView.isMine)
+        {
+            PhotonNetwork.Destroy(gameObject);
+        }
+    }
+
+    protected void PlayDeath(string powerUpToDrop)
+    {
         HP = 0;
         PlayDeathSound();
 
@@ -129,15 +143,6 @@ public class Character : MonoBehaviour
             Vector3 pos = transform.position;
             pos.y = 0;
             PhotonNetwork.InstantiateSceneObject(powerUpToDrop, pos, Quaternion.identity, 0, new object[] { -1 });
-        }
-
-        if (MyPhotonView == null)
-        {
-            Destroy(gameObject);
-        }
-        else if (MyPhotonView.isMine)
-        {
-            PhotonNetwork.Destroy(gameObject);
         }
     }
 

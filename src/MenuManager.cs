@@ -128,6 +128,8 @@ public class MenuManager : MonoBehaviour
     void Start()
     {
         Version.text = PlayerData.Get.Version + " © Dorvovio";
+        // The chosen map's arena stands behind the menu.
+        StartCoroutine(ChangeMap(false));
     }
 
 

@@ -16,6 +16,21 @@ public class MatchTests : GameTest
     [Fact]
     public void PlayerMovesShootsABotDeadPicksUpAndDiesIntoTheResults()
     {
+        // One bot in the room, so that nobody else takes its kill.
+        int maxBots = Game.MAX_IA;
+        Game.MAX_IA = 2;
+        try
+        {
+            PlayOneLife();
+        }
+        finally
+        {
+            Game.MAX_IA = maxBots;
+        }
+    }
+
+    void PlayOneLife()
+    {
         PlayerController player = StartMatch();
         Assert.Contains(SpawnManager.Get.PlayerSpawnPositions.Cast<Transform>(), t => (t.position - player.transform.position).magnitude < 1);
         Assert.Contains("WeaponName: Pistol", Screen());
