@@ -83,6 +83,7 @@ public static class GameScene
         ui.PausePanel.gameObject.AddComponent<PanelPause>();
         Button("Resume", ui.PausePanel.transform, ui.OnClickResume);
         Button("Quit", ui.PausePanel.transform, ui.OnClickQuit);
+        Button("Restart", ui.PausePanel.transform, ui.OnClickPlay);
         ui.PauseButton = Button("Pause", ui.GameCanvas.transform, () => Game.Get.Pause()).gameObject;
         Button("Dash", ui.GameCanvas.transform, () => Game.Get.Dash());
         Button("Ultimate", ui.GameCanvas.transform, () => Game.Get.MyPlayer.UsePerk());

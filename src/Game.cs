@@ -277,6 +277,30 @@ public class Game : MonoBehaviour
         State = GameState.Playing;
     }
 
+    /// <summary>
+    /// Starts the match again on every client: what the arena holds is cleared, the game's
+    /// counters start from zero and the local player spawns again.
+    /// </summary>
+    [PunRPC]
+    private void Restart()
+    {
+        if (mRestarting)
+            return;
+
+        mRestarting = true;
+        ClearAll();
+        GameData.Get.ResetValue();
+        if (MyPlayer != null)
+            PhotonNetwork.Destroy(MyPlayer.gameObject);
+        StartCoroutine(Respawn());
+    }
+
+    private IEnumerator Respawn()
+    {
+        yield return StartCoroutine(SpawnPlayerPVP());
+        mRestarting = false;
+    }
+
     public void SpawnIA()
     {
         var iaId = UnityEngine.Random.Range(1000, 10000);

@@ -54,4 +54,20 @@ public class MatchmakingTests : GameTest
             Play("wait 1.5\nclick Pause\nclick Quit\nwait 2\nclick Menu\nwait 2.5\nclick Menu\nwait 0.5");
         }
     }
+
+    [Fact]
+    public void RestartClearsTheArenaAndSpawnsThePlayerAgain()
+    {
+        TutorialDone();
+        Start();
+        Engine.Run(1);
+        Play("click Play\nwait 2");
+        PlayerController first = Game.Get.MyPlayer;
+        GameObject pickup = PhotonNetwork.InstantiateSceneObject("Life", new Vector3(200, 0, 200), Quaternion.identity, 0, new object[] { -1 });
+        Play("wait 0.2\nclick Pause\nclick Restart\nclick Resume\nwait 2");
+        Assert.True(first == null);
+        Assert.True(pickup == null);
+        Assert.NotNull(Game.Get.MyPlayer);
+        Assert.Equal(PlayerController.PlayerState.Alive, Game.Get.MyPlayer.State);
+    }
 }
