@@ -5,15 +5,6 @@ using Xunit;
 
 public class ArenaTests : GameTest
 {
-    PlayerController StartMatch()
-    {
-        TutorialDone();
-        Start();
-        Engine.Run(1);
-        Play("click Play\nwait 2");
-        return Game.Get.MyPlayer;
-    }
-
     static IASpawner Spawner(int index) { return Object.FindObjectsOfType<IASpawner>().First(s => s.name == "Spawner" + index); }
 
     [Fact]

@@ -59,6 +59,16 @@ public abstract class GameTest : IDisposable
         DataAccess.SaveCookie(cookie);
     }
 
+    /// <summary>A player who has done the tutorial presses Play: the local player, spawned.</summary>
+    protected PlayerController StartMatch()
+    {
+        TutorialDone();
+        Start();
+        Engine.Run(1);
+        Play("click Play\nwait 2");
+        return Game.Get.MyPlayer;
+    }
+
     protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
     protected static string Screen() { return Commands.Show(); }

@@ -4,15 +4,6 @@ using Xunit;
 
 public class MatchTests : GameTest
 {
-    PlayerController StartMatch()
-    {
-        TutorialDone();
-        Start();
-        Engine.Run(1);
-        Play("click Play\nwait 2");
-        return Game.Get.MyPlayer;
-    }
-
     [Fact]
     public void PlayerMovesShootsABotDeadPicksUpAndDiesIntoTheResults()
     {

@@ -204,13 +204,6 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Step();
         }
 
-        /// <summary>Sends a message to every active behaviour that has it, as Unity does for
-        /// application-wide messages (OnApplicationFocus, OnApplicationQuit).</summary>
-        public static void Broadcast(string message, params object[] args)
-        {
-            foreach (var b in Behaviours()) if (Runs(b)) Send(b, message, args);
-        }
-
         // ---------------------------------------------------------------- destroy
 
         internal static void Destroy(Object obj, float t) { sDestroyQueue.Add((obj, Time.time + t)); }

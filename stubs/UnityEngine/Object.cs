@@ -91,7 +91,6 @@ namespace UnityEngine
                 return ReferenceEquals(p, null) || p.gameObject.activeInHierarchy;
             }
         }
-        public GameObject[] GetGameObjects() { return new[] { this }; }
 
         public void SetActive(bool value)
         {
