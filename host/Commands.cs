@@ -5,6 +5,7 @@
 //   key KEY             presses a key (Tab, Backspace, Escape, F, L, P, ...) for one frame
 //   hold KEY SECONDS    holds a key down: a direction (up, down, left, right), fire, or an aim
 //                       (aim-up, aim-down, aim-left, aim-right), which fires that way
+//   down KEY, up KEY    holds a key down until it is let go, as LeftShift for the scoreboard
 //   wait SECONDS        lets the game run
 //   show                prints the names of the clickable objects and the texts on screen
 //   quit                ends the game
@@ -56,6 +57,10 @@ public static class Commands
                 Input.SetKey(key, true);
                 Engine.Run(Seconds(parts.Length > 1 ? parts[1] : "1"));
                 Input.SetKey(key, false);
+                break;
+            case "down":
+            case "up":
+                Input.SetKey(Key(arg), words[0].ToLowerInvariant() == "down");
                 break;
             case "wait":
                 Engine.Run(Seconds(arg));
@@ -139,6 +144,8 @@ public static class Commands
             lines.Add(t.name + ": " + t.text.TrimEnd());
         foreach (TMPro.TMP_Text t in Object.FindObjectsOfType<TMPro.TMP_Text>().Where(t => OnScreen(t) && t.text.Length > 0))
             lines.Add(t.name + ": " + t.text.TrimEnd());
+        foreach (InputField f in Controls().OfType<InputField>().Where(f => f.text.Length > 0))
+            lines.Add(f.name + ": " + f.text);
         return string.Join("\n", lines);
     }
 }

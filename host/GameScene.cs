@@ -112,6 +112,7 @@ public static class GameScene
 
         ui.Scoreboard = Go("Scoreboard", hud);
         ScoreBoard scores = Add<ScoreBoard>("Scores", ui.Scoreboard.transform);
+        scores.RowFriend = Go("RowFriend", ui.Scoreboard.transform);
         for (int i = 0; i < 8; i++) Slot<ScoreBoardSlot>("Row" + (i + 1), scores.transform, s => { s.Name = Tmp("Name", s.transform); s.Score = Tmp("Score", s.transform); s.Kills = Tmp("Kills", s.transform); s.Deaths = Tmp("Deaths", s.transform); });
         ui.Scoreboard.SetActive(false);
 

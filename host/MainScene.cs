@@ -325,7 +325,6 @@ public static class MainScene
     static void ResultsScreen(MenuManager manager, Transform screen)
     {
         UIResults results = screen.gameObject.AddComponent<UIResults>();
-        results.ObjectsToDeactivate = new GameObject[0];
         results.ScrollRectsToDeactivate = new ScrollRect[0];
         manager.ResultsScreen = results;
         foreach (string text in new[] { "KilledBy", "Kills", "Score", "TimeAlive", "LeaderboardTime", "ExperienceGain", "ExperienceCount", "CurrentLevel", "NextLevel" })
@@ -339,8 +338,11 @@ public static class MainScene
         results.WatchAd.Gems = 5;
         Button("Watch Ad", results.WatchAd.transform, results.WatchAd.WatchVideo);
         Button("Try Weapon", results.TryWeapon.transform, results.OnClickVideo);
-        // The daily quests count this game's kills once the player opens them.
+        // The daily quests open with the results and count the game's kills as their opening clip ends.
         UIDailyMission dailies = Add<UIDailyMission>("Dailies", screen);
+        Animator opening = dailies.gameObject.AddComponent<Animator>();
+        opening.DefaultState = "A_UI_DailyMissionOpen";
+        opening.AddEvent(opening.DefaultState, 0.5f, "UpdateDaily");
         dailies.UIDailys = new List<UIDailyQuest>();
         for (int i = 0; i < 3; i++)
         {
@@ -362,9 +364,9 @@ public static class MainScene
         Button("Next", dailies.DailyPanelCompleted.transform, dailies.DailyPanelCompleted.NextDaily);
         dailies.DailyPanelCompleted.gameObject.SetActive(false);
         dailies.ExitButton = Button("CloseDailies", dailies.transform, () => dailies.gameObject.SetActive(false)).gameObject;
-        Button("CountDailies", dailies.transform, dailies.UpdateDaily);
+        dailies.ExitButton.SetActive(false);
         dailies.gameObject.SetActive(false);
-        Button("Dailies", screen, () => dailies.gameObject.SetActive(true));
+        results.ObjectsToDeactivate = new[] { dailies.gameObject };
 
         Button("Respawn", screen, results.OnClickRespawn);
         Button("Menu", screen, results.OnClickMenu);
@@ -458,6 +460,7 @@ public static class MainScene
         friends.FriendsToggle = Toggle("FriendsList", friends.transform, null, on => friends.Refresh(), true);
         Toggle("RequestsList", friends.transform, null, on => { friends.FriendsToggle.isOn = !on; });
         friends.NewFriendName = Add<InputField>("NewFriendName", friends.transform);
+        friends.NewFriendName.textComponent = Text("Text", friends.NewFriendName.transform);
         Button("AddFriend", friends.transform, friends.AddFriendByName);
         friends.Rows = Go("Rows", friends.transform).transform;
         friends.RowPrefab = Prefabs.FriendRow;

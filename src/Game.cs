@@ -239,6 +239,7 @@ public class Game : MonoBehaviour
         // Team 0 means unassigned. GetTeam also returns 0 in solo mode, so solo players stay at 0.
         if (Matchmaking.Get.Team == 0)
             Matchmaking.Get.Team = GetTeam();
+        PlayerData.Get.MyPlayer.Team = Matchmaking.Get.Team;
 
         var spawnPos = GetPlayerSpawnPos(Matchmaking.Get.Team);
 

@@ -80,7 +80,7 @@ public class GameTutorial : MonoBehaviour
                 // disables itself so Update stops.
                 if (mCurrentStepIndex >= Steps.Length)
                 {
-                    AnalyticsManager.Get.LogCompleteStep(mStartStepTime - Time.realtimeSinceStartup, true);
+                    AnalyticsManager.Get.LogCompleteStep(Time.realtimeSinceStartup - mStartStepTime, true);
                     for (int i = 0; i < mUISteps.Length; i++)
                     {
                         Destroy(mUISteps[i].gameObject);
@@ -128,7 +128,7 @@ public class GameTutorial : MonoBehaviour
         // A zero start time means no step has begun yet, so the first step logs no completion.
         if (mStartStepTime != 0)
         {
-            AnalyticsManager.Get.LogCompleteStep(mStartStepTime - Time.realtimeSinceStartup, false);
+            AnalyticsManager.Get.LogCompleteStep(Time.realtimeSinceStartup - mStartStepTime, false);
         }
 
         AnalyticsManager.Get.LogInitStep(mCurrentStep.Name);

@@ -118,13 +118,18 @@ public class PlayerController : Character
     }
 
     /// <summary>
-    /// The HUD is up by now: the ultimate takes the skin's perk.
+    /// The HUD is up by now: the ultimate takes the skin's perk, and the buddy panel hears this player.
     /// </summary>
     private void Start()
     {
         if (MyPhotonView.isMine && !IsIA && Ultimate.Get != null)
         {
             Ultimate.Get.Init(SkinsManager.Get.Skins[mSkin].Perk);
+        }
+        if (MyPhotonView.isMine && !IsIA && UIGameCamera.Get != null)
+        {
+            UIGameCamera.Get.BuddyInfo.Register(this);
+            UIGameCamera.Get.BuddyInfo.Init(BuddyXp.Get != null && BuddyXp.Get.Enabled);
         }
     }
 
@@ -137,6 +142,10 @@ public class PlayerController : Character
             if (Game.Get.MyPlayer == this)
             {
                 Game.Get.MyPlayer = null;
+                if (UIGameCamera.Get != null)
+                {
+                    UIGameCamera.Get.BuddyInfo.Unregister(this);
+                }
             }
         }
         if (mWeapon != null && PoolManager.Get != null)

@@ -76,6 +76,19 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
+    public void AShootingEnemyThatSeesThePlayerFiresAndHits()
+    {
+        PlayerController player = StartMatch();
+        Play("wait 3");
+        GameObject shooter = PhotonNetwork.InstantiateSceneObject("Shooter", player.transform.position + new Vector3(80, 0, 0), Quaternion.identity, 0, new object[] { 0, 0 });
+        Weapon weapon = shooter.GetComponentInChildren<Weapon>();
+        float shield = player.Shield;
+        Play("wait 3");
+        Assert.True(weapon.Ammo < weapon.Config.Ammo || weapon.Reloading);
+        Assert.True(player.Shield < shield);
+    }
+
+    [Fact]
     public void BotsJoinUpToTheCapAndADeadBotComesBack()
     {
         StartMatch();

@@ -85,6 +85,20 @@ public class MatchTests : GameTest
     }
 
     [Fact]
+    public void LeftShiftShowsTheScoreboardsRowsAndADeathStillBringsTheResults()
+    {
+        PlayerController player = StartMatch();
+        Play("wait 4\ndown LeftShift\nwait 0.2");
+        Assert.Contains("Deaths: 0", Screen());
+        Play("up LeftShift");
+        Assert.DoesNotContain("Deaths: 0", Screen());
+
+        player.Hit(null, 1000, Vector3.zero);
+        Play("wait 5");
+        Assert.Equal(MenuManager.MenuType.Results, MenuManager.Get.CurrentMenu);
+    }
+
+    [Fact]
     public void ShieldTakesDamageFirstSpawnProtectsAndZeroHpKillsForTheAttacker()
     {
         PlayerController player = StartMatch();

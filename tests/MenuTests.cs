@@ -167,17 +167,27 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void AGamesKillsMoveTheDailiesAndAchievementsAndAClaimPaysItsXp()
+    public void AGamesKillsMoveTheDailiesOnceAndTheAchievementsAndClaimsPay()
     {
         TutorialDone();
         Start();
         Engine.Run(1);
-        Play("click Play\nwait 3\nclick Pause\nclick Quit\nwait 4");
-        for (int i = 0; i < 10; i++) GameData.Get.AddValueSpecificEnemy("Kamikaze");
-        Play("click Dailies\nclick CountDailies\nwait 2\nclick Next\nwait 3");
+        Play("click Play\nwait 3");
+        for (int i = 0; i < 12; i++) GameData.Get.AddValueSpecificEnemy("Kamikaze");
+        DailyObjective daily = GameData.Get.GetDaily(0);
+        Assert.Equal(DailyObjective.ObjectiveType.KillEnemies, daily.Type);
+        int gems = PlayerData.Get.Currencies.Gems;
+
+        // The dailies open with the results and count the game once, up to the quest's goal.
+        Play("click Pause\nclick Quit\nwait 4");
+        Assert.Equal(daily.Value, daily.CurrentValue);
+        Assert.Contains("DailyTitle: " + daily.GetCaption(false), Screen());
+        Play("click Next\nwait 3\nclick CloseDailies\nwait 3");
+        Assert.Equal(gems + daily.Reward, PlayerData.Get.Currencies.Gems);
+        Assert.NotSame(daily, GameData.Get.GetDaily(0));
 
         AchievementManager.AchievementData kills = AchievementManager.Get.AcvDatas.Single(a => a.Type == AchievementManager.AcvType.ACV_KILL_ENEMY);
-        Assert.Equal(10, kills.Count);
+        Assert.Equal(12, kills.Count);
         Assert.True(kills.CanClaim());
         Assert.Equal(1, AchievementManager.Get.AcvDatas.Single(a => a.Type == AchievementManager.AcvType.ACV_PLAY_GAME).Count);
 

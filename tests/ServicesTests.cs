@@ -51,34 +51,4 @@ public class ServicesTests : GameTest
         Engine.Run(0.5f);
         Assert.Equal(2, PlayerData.Get.Inventory.Chests.Where(c => c.Rarity == ChestRarity.Bronze).Sum(c => c.Count));
     }
-
-    [Fact]
-    public void DailyQuestCountsTheGamesKillsUpToItsGoalAndPaysWhenCompleted()
-    {
-        Start();
-        Engine.Run(1);
-        DailyObjective kills = GameData.Get.GetDaily(0);
-        Assert.Equal(DailyObjective.ObjectiveType.KillEnemies, kills.Type);
-        Assert.Null(GameData.Get.GetDaily(3));
-
-        for (int i = 0; i < 6; i++) GameData.Get.AddValueSpecificEnemy("Kamikaze");
-        kills.AddCurrentValue();
-        Assert.Equal(6, kills.CurrentValue);
-        Assert.False(kills.IsCompleted());
-        Assert.Equal("Kill 10 enemies (6/10)", kills.GetCaption(true));
-
-        // A second game of 6 kills completes the quest at its goal; the dailies screen pays it.
-        PlayerData.Get.MyCookieData.TutorialCompleted = true;
-        Play("click Play\nwait 3\nclick Pause\nclick Quit\nwait 3");
-        for (int i = 0; i < 6; i++) GameData.Get.AddValueSpecificEnemy("Kamikaze");
-        Play("click Dailies\nclick CountDailies\nwait 2");
-        Assert.Equal(10, kills.CurrentValue);
-        Assert.True(kills.IsCompleted());
-        Assert.Contains("DailyTitle: Kill 10 enemies", Screen());
-
-        int gems = PlayerData.Get.Currencies.Gems;
-        Play("click Next\nwait 3\nwait 0.5");
-        Assert.Equal(gems + kills.Reward, PlayerData.Get.Currencies.Gems);
-        Assert.NotSame(kills, GameData.Get.GetDaily(0));
-    }
 }

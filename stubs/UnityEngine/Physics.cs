@@ -223,7 +223,8 @@ namespace UnityEngine
             return (mask & (1 << c.gameObject.layer)) != 0 && !(c.isTrigger && q == QueryTriggerInteraction.Ignore);
         }
 
-        /// <summary>Where a ray, thickened by a radius, first meets a collider.</summary>
+        /// <summary>Where a ray, thickened by a radius, first meets a collider; as in Unity, not one
+        /// that it starts inside.</summary>
         static bool Cast(Collider c, Vector3 o, Vector3 dir, float radius, out float t, out Vector3 normal)
         {
             Vector3 ctr = c.WorldCenter, e = c.Extents;
@@ -233,7 +234,7 @@ namespace UnityEngine
                 float r = e.x + radius;
                 Vector3 m = o - ctr;
                 float b = Vector3.Dot(m, dir), cc = m.sqrMagnitude - r * r;
-                if (cc > 0 && b > 0) return false;
+                if (cc <= 0 || b > 0) return false;
                 float disc = b * b - cc;
                 if (disc < 0) return false;
                 t = Math.Max(0, -b - (float)Math.Sqrt(disc));
@@ -256,6 +257,7 @@ namespace UnityEngine
                 tmax = Math.Min(tmax, t2);
                 if (tmin > tmax) return false;
             }
+            if (axis < 0) return false;
             t = tmin;
             if (axis >= 0) normal = new Vector3(axis == 0 ? sign : 0, axis == 1 ? sign : 0, axis == 2 ? sign : 0);
             return true;

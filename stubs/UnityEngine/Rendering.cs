@@ -53,6 +53,8 @@ namespace UnityEngine
         [System.NonSerialized] public List<(string state, float time, string function, object argument, GameObject receiver)> Events = new List<(string, float, string, object, GameObject)>();
         [System.NonSerialized] int mPlay;
         public float speed = 1f;
+        /// <summary>The state that the animator plays as it is enabled, as its controller's default.</summary>
+        public string DefaultState;
         /// <summary>The last state that Play asked for.</summary>
         public string CurrentState { get; private set; }
 
@@ -79,6 +81,11 @@ namespace UnityEngine
                         target.SendMessage(ev.function, ev.argument, SendMessageOptions.DontRequireReceiver);
                 });
             }
+        }
+
+        void OnEnable()
+        {
+            if (DefaultState != null) Play(DefaultState);
         }
 
         void OnDisable()

@@ -26,10 +26,8 @@ namespace UnityEngine.Events
     {
         List<UnityAction> mCalls = new List<UnityAction>();
         public void AddListener(UnityAction call) { mCalls.Add(call); }
-        public void RemoveListener(UnityAction call) { mCalls.Remove(call); }
-        public void RemoveAllListeners() { mCalls.Clear(); }
-        public int ListenerCount { get { return mCalls.Count; } }
-        public void Invoke() { foreach (var c in mCalls.ToList()) c(); }
+        // As in Unity, a listener's exception is logged and the others still run.
+        public void Invoke() { foreach (var c in mCalls.ToList()) try { c(); } catch (Exception e) { Debug.LogException(e); } }
         internal override UnityEventBase CloneRemapped(Dictionary<Object, Object> map)
         {
             var e = (UnityEvent)Activator.CreateInstance(GetType());
@@ -43,9 +41,7 @@ namespace UnityEngine.Events
     {
         List<UnityAction<T0>> mCalls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { mCalls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { mCalls.Remove(call); }
-        public void RemoveAllListeners() { mCalls.Clear(); }
-        public void Invoke(T0 arg) { foreach (var c in mCalls.ToList()) c(arg); }
+        public void Invoke(T0 arg) { foreach (var c in mCalls.ToList()) try { c(arg); } catch (Exception e) { Debug.LogException(e); } }
         internal override UnityEventBase CloneRemapped(Dictionary<Object, Object> map)
         {
             var e = (UnityEvent<T0>)Activator.CreateInstance(GetType());
