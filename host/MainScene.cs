@@ -385,8 +385,10 @@ public static class MainScene
 
         RewardChestFX fx = Add<RewardChestFX>("RewardChestFX", screen);
         fx.RewardManager = rewards;
-        GameObject rewardFx = Prefab("RewardFx", go => go.AddComponent<ParticleSystem>());
-        fx.Fxs = Enumerable.Range(0, 6).Select(i => new RewardChestFX.RewardFxPrefab { Fx = rewardFx, TrailFx = rewardFx }).ToList();
+        // One effect a kind of reward, in the order that RewardChestFX reads them.
+        fx.Fxs = new[] { "CommonWeapon", "RareWeapon", "Epic", "Medals", "Gems", "LegendaryWeapon" }
+            .Select(n => Prefab(n + "Fx", go => go.AddComponent<ParticleSystem>()))
+            .Select(effect => new RewardChestFX.RewardFxPrefab { Fx = effect, TrailFx = effect }).ToList();
         rewards.RewardsTransform = Go("RewardSlots", screen).transform;
         for (int i = 1; i <= 4; i++)
         {

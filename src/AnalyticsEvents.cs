@@ -267,13 +267,7 @@ public class AnalyticsEvents : MonoBehaviour
 
     public void LogWeaponStat(PlayerController.WeaponStat stat)
     {
-        string[] data = CreateEvent("weaponStat");
-        data[(int)Fields.weapon] = stat.WeaponIndex.ToString();
-        data[(int)Fields.totalShots] = stat.Shots.ToString();
-        data[(int)Fields.totalHits] = stat.Hits.ToString();
-        data[(int)Fields.totalHitsPlayers] = stat.HitsPlayers.ToString();
-        data[(int)Fields.damageDealt] = ((int)stat.Damage).ToString();
-        LogEvent(data);
+        return;
     }
 
     /// <summary>

@@ -22,11 +22,9 @@ public class PlayerController : Character
     /// </summary>
     public class WeaponStat
     {
-        public int WeaponIndex;
         public int Shots;
         public int Hits;
         public int HitsPlayers;
-        public float Damage;
     }
 
     /// <summary>
@@ -363,12 +361,12 @@ public class PlayerController : Character
     // -------------------------------------------------------------------- HP
 
     /// <summary>
-    /// Only the owner of the player applies a hit; every client then takes the HP change. A
+    /// The client that owns the shooter applies a hit; every client then takes the HP change. A
     /// shield absorbs damage first, and a player's own side does it no harm.
     /// </summary>
     public override void Hit(Character attacker, float damage, Vector3 bump, float stun = 0f)
     {
-        if (State != PlayerState.Alive || HP <= 0 || Immune || IsInvicible || !MyPhotonView.isMine || (attacker != null && attacker.Team == Team))
+        if (State != PlayerState.Alive || HP <= 0 || Immune || IsInvicible || (attacker != null && attacker.Team == Team))
         {
             return;
         }
@@ -487,10 +485,6 @@ public class PlayerController : Character
             if (!IsIA && AnalyticsEvents.Get != null)
             {
                 AnalyticsEvents.Get.LogMatchEndedEvent(GetMatchParameters(), PlayerData.Get.Currencies.TemporaryMedals);
-                foreach (WeaponStat stat in mWeaponStats.Values)
-                {
-                    AnalyticsEvents.Get.LogWeaponStat(stat);
-                }
             }
             StartCoroutine(RemoveAfterDeath());
         }
@@ -575,7 +569,6 @@ public class PlayerController : Character
     {
         WeaponStat stat = Stat(weaponIndex);
         stat.Hits++;
-        stat.Damage += damage;
         if (target is PlayerController)
         {
             stat.HitsPlayers++;
@@ -587,7 +580,7 @@ public class PlayerController : Character
         WeaponStat stat;
         if (!mWeaponStats.TryGetValue(weaponIndex, out stat))
         {
-            stat = new WeaponStat { WeaponIndex = weaponIndex };
+            stat = new WeaponStat();
             mWeaponStats[weaponIndex] = stat;
         }
         return stat;

@@ -21,6 +21,22 @@ public class PlayerData : MonoBehaviour
     }
 
     /// <summary>
+    /// A list as JsonUtility writes it: a serializable class with an array field, as TitleData's.
+    /// </summary>
+    [Serializable]
+    class Wrapper<T>
+    {
+        public T[] Items;
+    }
+
+    [Serializable]
+    class WeaponLevel
+    {
+        public string Name;
+        public int Level;
+    }
+
+    /// <summary>
     /// The player's user data on the backend, one key a field (the offers as First/Second/Third
     /// Offer and OfferCount).
     /// </summary>
@@ -450,7 +466,7 @@ public class PlayerData : MonoBehaviour
         if (data.TryGetValue("NoAds", out value)) NoAds = bool.Parse(value);
         if (data.TryGetValue("Level", out value)) StatsData.Level = int.Parse(value);
         if (data.TryGetValue("XP", out value)) StatsData.XP = int.Parse(value);
-        if (data.TryGetValue("WeaponLevels", out value)) mWeaponLevels = Serialization.StringToObject<Dictionary<string, int>>(value);
+        if (data.TryGetValue("WeaponLevels", out value)) mWeaponLevels = Serialization.StringToObject<Wrapper<WeaponLevel>>(value).Items.ToDictionary(w => w.Name, w => w.Level);
         if (data.TryGetValue("DailyTries", out value))
         {
             string[] tries = value.Split('|');
@@ -459,7 +475,7 @@ public class PlayerData : MonoBehaviour
         }
         if (data.TryGetValue("Dailies", out value))
         {
-            GameData.Get.Dailies = Serialization.StringToObject<List<DailyObjective>>(value);
+            GameData.Get.Dailies = Serialization.StringToObject<Wrapper<DailyObjective>>(value).Items.ToList();
         }
     }
 
@@ -568,7 +584,7 @@ public class PlayerData : MonoBehaviour
 
         PlayFabServer.Get.UpdateUserData(new Dictionary<string, string>
         {
-            { "Dailies", Serialization.ObjectToString(dailies) },
+            { "Dailies", Serialization.ObjectToString(new Wrapper<DailyObjective> { Items = dailies.ToArray() }) },
             { "DailyTries", CurrentDailyRewardInfo.Day.ToString("s") + "|" + CurrentDailyRewardInfo.Tries },
         });
     }

@@ -29,6 +29,8 @@ public class BackendTests : GameTest
 
         PlayFabServer.Get.AddCurrency("MD", 50);
         PlayFabServer.Get.UpdateUserData(new Dictionary<string, string> { { "Skin", "1" } });
+        GameData.Get.GetDaily(0).CurrentValue = 4;
+        PlayerData.Get.SaveDailyData();
         Engine.Run(0.5f);
         Restart();
         Engine.Run(1);
@@ -38,6 +40,7 @@ public class BackendTests : GameTest
         Assert.False(PlayerData.Get.NewUser);
         Assert.Equal(250, PlayerData.Get.Currencies.Medals);
         Assert.Equal(1, PlayerData.Get.MyUserData.Skin);
+        Assert.Equal(4, GameData.Get.GetDaily(0).CurrentValue);
     }
 
     [Fact]

@@ -113,9 +113,12 @@ public class MatchTests : GameTest
         Play("wait 2.5");
         float hp = bot.HP;
 
+        // A bot that another client owns still takes this client's hit.
+        bot.MyPhotonView.ownerId = PhotonNetwork.player.ID + 1;
         bot.Hit(player, 30, Vector3.zero);
         Assert.Equal(bot.MaxShield - 30, bot.Shield);
         Assert.Equal(hp, bot.HP);
+        bot.MyPhotonView.ownerId = 0;
         bot.Hit(player, 30, Vector3.zero);
         Assert.Equal(0, bot.Shield);
         Assert.Equal(hp - 10, bot.HP);

@@ -132,6 +132,12 @@ public class MenuTests : GameTest
         int cards = PlayerData.Get.Inventory.Weapons.Sum(w => w.Count);
         Play("click Open DailyChest\nwait 2");
         Assert.Equal(MenuManager.MenuType.Chest, MenuManager.Get.CurrentMenu);
+        // Each reward shows with its kind's effect.
+        RewardChestFX fx = Find<RewardChestFX>();
+        int slot = fx.RewardManager.UIRewards.FindIndex(r => r.RewardType == RewardType.Medals);
+        ParticleSystem effect = fx.transform.GetChild(slot).GetComponentInChildren<ParticleSystem>();
+        Assert.Equal("MedalsFx", effect.name);
+        Assert.True(effect.isPlaying);
         Assert.Empty(PlayerData.Get.Inventory.DailyChests);
         Assert.Contains("Name: Medals", Screen());
         Play("click CloseChest\nwait 1");

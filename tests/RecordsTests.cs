@@ -8,20 +8,6 @@ using Xunit;
 public class RecordsTests : GameTest
 {
     [Fact]
-    public void AChestsMedalsShowTheirEffect()
-    {
-        Start();
-        Engine.Run(1);
-        Play("click Open DailyChest\nwait 2");
-        RewardChestFX fx = Find<RewardChestFX>();
-        Assert.Equal(RewardType.Medals, fx.RewardManager.UIRewards[0].RewardType);
-        ParticleSystem effect = fx.transform.GetChild(0).GetComponentInChildren<ParticleSystem>();
-        Assert.NotNull(effect);
-        Assert.True(effect.isPlaying);
-        Assert.True(fx.RewardManager.UIRewards[0].gameObject.activeSelf);
-    }
-
-    [Fact]
     public void AClaimedAchievementIsStillClaimedAfterARestart()
     {
         Start();

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace UnityEngine.Advertisements
 {
-    public enum ShowResult { Failed, Skipped, Finished }
+    public enum ShowResult { Failed, Finished }
 
     public class ShowOptions
     {
@@ -15,8 +15,6 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        public static bool isInitialized { get; private set; }
-        public static void Initialize(string gameId, bool testMode = false) { isInitialized = true; }
         public static bool IsReady(string placementId) { return true; }
 
         public static void Show(string placementId, ShowOptions options)

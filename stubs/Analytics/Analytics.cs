@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, InvalidData }
+    public enum AnalyticsResult { Ok, InvalidData }
 
     public static class Analytics
     {

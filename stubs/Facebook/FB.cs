@@ -9,7 +9,7 @@ using UnityEngine;
 namespace Facebook.Unity
 {
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
@@ -18,7 +18,7 @@ namespace Facebook.Unity
         string RawResult { get; }
         IDictionary<string, object> ResultDictionary { get; }
     }
-    public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+    public interface ILoginResult : IResult { }
     public interface IGraphResult : IResult { Texture2D Texture { get; } }
 
     public class AccessToken
@@ -34,7 +34,6 @@ namespace Facebook.Unity
         public bool Cancelled { get; set; }
         public string RawResult { get; set; }
         public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
-        public AccessToken AccessToken { get; set; }
         public Texture2D Texture { get; set; }
     }
 
@@ -59,7 +58,6 @@ namespace Facebook.Unity
             else if (answer == LoginAnswer.Success)
             {
                 AccessToken.CurrentAccessToken = new AccessToken { UserId = UserId, TokenString = "token-" + UserId };
-                result.AccessToken = AccessToken.CurrentAccessToken;
                 result.RawResult = "{\"user_id\":\"" + UserId + "\"}";
             }
             Console.WriteLine("[Facebook] login: " + answer);

@@ -8,12 +8,11 @@ using System.Linq;
 
 public static class ChatUserStatus
 {
-    public const int Offline = 0, Invisible = 1, Online = 2, Away = 3, DND = 4, LFG = 5, Playing = 6;
+    public const int Offline = 0, Online = 2, LFG = 5;
 }
 
 public class AuthenticationValues
 {
-    public AuthenticationValues() { }
     public AuthenticationValues(string userId) { UserId = userId; }
     public string UserId { get; set; }
 }

@@ -30,18 +30,15 @@ namespace ExitGames.Client.Photon
 
 namespace Photon
 {
-    public class MonoBehaviour : UnityEngine.MonoBehaviour
-    {
-        public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
-    }
+    public class MonoBehaviour : UnityEngine.MonoBehaviour { }
 }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
-public enum PhotonLogLevel { ErrorsOnly, Informational, Full }
-public enum DisconnectCause { DisconnectByClientTimeout, DisconnectByServerTimeout, ExceptionOnConnect, Exception, InvalidRegion, MaxCcuReached }
+public enum PhotonTargets { All, Others, MasterClient, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public enum PhotonLogLevel { ErrorsOnly }
+public enum DisconnectCause { DisconnectByClientTimeout }
 public enum CloudRegionCode { eu = 0, us = 1, asia = 2, jp = 3, au = 5, usw = 6, sa = 7, cae = 8, kr = 9, @in = 10, none = 4 }
 
 public class PhotonPlayer
@@ -49,10 +46,6 @@ public class PhotonPlayer
     public PhotonPlayer(bool isLocal, int id) { IsLocal = isLocal; ID = id; }
     public int ID { get; internal set; }
     public bool IsLocal { get; }
-    public string NickName { get; set; } = "";
-    public string UserId { get; set; }
-    public bool IsMasterClient { get { return PhotonNetwork.isMasterClient && IsLocal; } }
-    public ExitGames.Client.Photon.Hashtable CustomProperties { get; } = new ExitGames.Client.Photon.Hashtable();
 }
 
 public struct PhotonMessageInfo
@@ -60,10 +53,9 @@ public struct PhotonMessageInfo
     public PhotonPlayer sender;
     public int timeInt;
     public PhotonView photonView;
-    public double timestamp { get { return timeInt / 1000.0; } }
 }
 
-public class TypedLobby { public string Name; }
+public class TypedLobby { }
 
 public class RoomOptions
 {
@@ -123,10 +115,8 @@ public static class PhotonNetwork
     public static Room room { get; private set; }
     public static bool inRoom { get { return room != null; } }
     public static PhotonPlayer player { get; private set; } = new PhotonPlayer(true, -1);
-    public static PhotonPlayer masterClient { get { return inRoom ? player : null; } }
     public static bool isMasterClient { get { return inRoom; } }
     public static PhotonPlayer[] playerList { get { return inRoom ? new[] { player } : new PhotonPlayer[0]; } }
-    public static PhotonPlayer[] otherPlayers { get { return new PhotonPlayer[0]; } }
     public static double time { get { return Time.realtimeSinceStartup; } }
     public static int ServerTimestamp { get { return (int)(time * 1000); } }
 
@@ -276,7 +266,6 @@ public static class PhotonNetwork
     public static bool SetMasterClient(PhotonPlayer masterClientPlayer) { return inRoom && masterClientPlayer == player; }
 
     public static void Destroy(GameObject target) { if (target) { sViews.RemoveAll(v => !v || v.gameObject == target); UnityEngine.Object.Destroy(target); } }
-    public static void Destroy(PhotonView target) { if (target) Destroy(target.gameObject); }
 
     // ---------------------------------------------------------------- callbacks and RPCs
 

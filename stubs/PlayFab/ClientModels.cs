@@ -48,11 +48,11 @@ namespace PlayFab.ClientModels
         public CatalogItemContainerInfo Container;
         public CatalogItemConsumableInfo Consumable;
     }
-    public class GetCatalogItemsRequest { public string CatalogVersion; }
+    public class GetCatalogItemsRequest { }
     public class GetCatalogItemsResult { public List<CatalogItem> Catalog; }
 
     public class StoreItem { public string ItemId; public Dictionary<string, uint> VirtualCurrencyPrices; public Dictionary<string, uint> RealCurrencyPrices; }
-    public class GetStoreItemsRequest { public string CatalogVersion; public string StoreId; }
+    public class GetStoreItemsRequest { public string StoreId; }
     public class GetStoreItemsResult { public string StoreId; public List<StoreItem> Store; }
 
     public class ItemInstance
@@ -74,7 +74,7 @@ namespace PlayFab.ClientModels
         public Dictionary<string, VirtualCurrencyRechargeTime> VirtualCurrencyRechargeTimes;
     }
 
-    public class PurchaseItemRequest { public string CatalogVersion; public string StoreId; public string ItemId; public string VirtualCurrency; public int Price; }
+    public class PurchaseItemRequest { public string StoreId; public string ItemId; public string VirtualCurrency; public int Price; }
     public class PurchaseItemResult { public List<ItemInstance> Items; }
 
     public class UnlockContainerInstanceRequest { public string ContainerItemInstanceId; public string KeyItemInstanceId; }
@@ -88,7 +88,7 @@ namespace PlayFab.ClientModels
     public class GetUserDataRequest { public string PlayFabId; public List<string> Keys; }
     public class GetUserDataResult { public Dictionary<string, UserDataRecord> Data; }
     public class UpdateUserDataRequest { public Dictionary<string, string> Data; }
-    public class UpdateUserDataResult { public uint DataVersion; }
+    public class UpdateUserDataResult { }
 
     public class StatisticUpdate { public string StatisticName; public int Value; }
     public class UpdatePlayerStatisticsRequest { public List<StatisticUpdate> Statistics; }

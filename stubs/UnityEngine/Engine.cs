@@ -323,7 +323,6 @@ namespace UnityEngine
             sInvokes.RemoveAll(i => i.Owner == owner && (method == null || i.Method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method) { return sInvokes.Any(i => i.Owner == owner && i.Method == method); }
 
         static void RunInvokes()
         {

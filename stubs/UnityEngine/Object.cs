@@ -26,10 +26,8 @@ namespace UnityEngine
         public override bool Equals(object o) { return o is Object other ? this == other : o == null && !this; }
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
         public override string ToString() { return name; }
-        public int GetInstanceID() { return GetHashCode(); }
 
         public static void Destroy(Object obj, float t = 0f) { if (obj) Engine.Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (obj) Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object obj)
         {
@@ -46,10 +44,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Engine.Clone(original, null, position, rotation);
-        }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Engine.Clone(original, parent, position, rotation);
         }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
@@ -80,7 +74,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return (Transform)Components[0]; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return mActiveSelf; } }
         public bool activeInHierarchy
         {
@@ -124,7 +117,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return Components.OfType<T>().FirstOrDefault(); }
-        public Component GetComponent(Type t) { return Components.FirstOrDefault(t.IsInstanceOfType); }
         public T[] GetComponents<T>() { return Components.OfType<T>().ToArray(); }
 
         public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
@@ -158,12 +150,6 @@ namespace UnityEngine
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + method + " has no receiver!");
         }
-        public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null, options); }
-
-        public static GameObject Find(string name)
-        {
-            return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -174,18 +160,11 @@ namespace UnityEngine
         public GameObject gameObject { get { return mGameObject; } internal set { mGameObject = value; } }
         public Transform transform { get { return mGameObject.transform; } }
         public override string name { get { return mGameObject.name; } set { mGameObject.name = value; } }
-        public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
-        public bool CompareTag(string t) { return mGameObject.CompareTag(t); }
         public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
-        public Component GetComponent(Type t) { return mGameObject.GetComponent(t); }
         public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return mGameObject.GetComponentInParent<T>(); }
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            mGameObject.SendMessage(method, value, options);
-        }
         public void SendMessage(string method, SendMessageOptions options) { mGameObject.SendMessage(method, null, options); }
     }
 
@@ -210,23 +189,11 @@ namespace UnityEngine
         [NonSerialized] internal bool mAwoken, mStarted, mOnEnabled;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string method)
-        {
-            Coroutine c = StartCoroutine((IEnumerator)Engine.Method(GetType(), method).Invoke(this, null));
-            c.Name = method;
-            return c;
-        }
         /// <summary>As in Unity, this stops only the coroutines started by name.</summary>
         public void StopCoroutine(string method) { Engine.StopCoroutine(this, method); }
         public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine, null); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, null, routine); }
-        public void StopAllCoroutines() { Engine.StopCoroutine(this, null, null); }
         public void Invoke(string method, float time) { Engine.Invoke(this, method, time, -1); }
-        public void InvokeRepeating(string method, float time, float repeatRate) { Engine.Invoke(this, method, time, repeatRate); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
         public void CancelInvoke(string method) { Engine.CancelInvoke(this, method); }
-        public bool IsInvoking(string method) { return Engine.IsInvoking(this, method); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -256,13 +223,8 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class PropertyAttribute : Attribute { }
     public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
-    public sealed class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
-    public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute(float height = 8) { } }
-    public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
-    public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute(int min = 3, int max = 3) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 }

@@ -7,13 +7,12 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum QueryTriggerInteraction { UseGlobal, Ignore }
 
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16,
-        FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126,
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
     }
 
     public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
@@ -26,16 +25,12 @@ namespace UnityEngine
         public RigidbodyConstraints constraints;
         [NonSerialized] public Vector3 velocity;
         [NonSerialized] public Vector3 angularVelocity;
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             float dt = mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.fixedDeltaTime : 1f;
             float m = mode == ForceMode.Force || mode == ForceMode.Impulse ? Math.Max(mass, 1e-4f) : 1f;
             velocity += force * dt / m;
         }
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion q) { transform.rotation = q; }
     }
 
     public abstract class Collider : Component
@@ -49,7 +44,6 @@ namespace UnityEngine
         internal Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
         internal abstract Vector3 Extents { get; }
         internal float Radius { get { return Extents.x; } }
-        public Bounds bounds { get { return new Bounds(WorldCenter, Extents * 2); } }
     }
 
     public class SphereCollider : Collider
@@ -84,23 +78,11 @@ namespace UnityEngine
         }
     }
 
-    public struct Bounds
-    {
-        public Vector3 center, size;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 extents { get { return size / 2; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
-        public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
-    }
-
     public struct RaycastHit
     {
         public Vector3 point, normal;
         public float distance;
         public Collider collider;
-        public Transform transform { get { return collider ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider ? collider.attachedRigidbody : null; } }
     }
 
     public struct ContactPoint
@@ -114,8 +96,6 @@ namespace UnityEngine
         public Collider collider;
         public ContactPoint[] contacts;
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
         public Vector3 relativeVelocity;
     }
 
@@ -283,31 +263,12 @@ namespace UnityEngine
             hit = all.FirstOrDefault();
             return all.Length > 0;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
-            QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-        {
-            return Raycast(origin, direction, out _, maxDistance, layerMask, q);
-        }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
-            QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-        {
-            return Raycast(ray.origin, ray.direction, out hit, maxDistance, layerMask, q);
-        }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return CastAll(origin, direction, 0, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
-        }
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         {
             var all = CastAll(origin, direction, radius, maxDistance, layerMask, q);
             hit = all.FirstOrDefault();
             return all.Length > 0;
-        }
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-        {
-            return SphereCast(ray.origin, radius, ray.direction, out hit, maxDistance, layerMask, q);
         }
         public static bool SphereCast(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
             QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)

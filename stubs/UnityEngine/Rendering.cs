@@ -9,7 +9,6 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public bool orthographic;
         public float orthographicSize = 5f;
-        public int cullingMask = ~0;
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main
@@ -30,19 +29,9 @@ namespace UnityEngine
                 return new Ray(transform.position + transform.rotation * new Vector3(x * orthographicSize * aspect, y * orthographicSize, 0), transform.forward);
             return new Ray(transform.position, transform.rotation * new Vector3(x * tan * aspect, y * tan, 1));
         }
-
-        public Vector3 WorldToScreenPoint(Vector3 world)
-        {
-            Vector3 local = Quaternion.Inverse(transform.rotation) * (world - transform.position);
-            float aspect = (float)Screen.width / Screen.height, tan = Mathf.Sin(fieldOfView * Mathf.Deg2Rad / 2) / Mathf.Cos(fieldOfView * Mathf.Deg2Rad / 2);
-            if (local.z == 0) return new Vector3(0, 0, 0);
-            return new Vector3((local.x / local.z / tan / aspect + 1) * Screen.width / 2, (local.y / local.z / tan + 1) * Screen.height / 2, local.z);
-        }
     }
 
-    public class AudioListener : Behaviour { public static float volume = 1f; }
-
-    public class Light : Behaviour { public Color color = Color.white; public float intensity = 1f; }
+    public class AudioListener : Behaviour { }
 
     /// <summary>Keeps its parameters and the state last played. A state's clip events fire at
     /// their time while it plays; playing the state that plays already goes on with it, as in Unity,
@@ -52,7 +41,6 @@ namespace UnityEngine
         readonly Dictionary<string, object> mParameters = new Dictionary<string, object>();
         [System.NonSerialized] public List<(string state, float time, string function, object argument, GameObject receiver)> Events = new List<(string, float, string, object, GameObject)>();
         [System.NonSerialized] int mPlay;
-        public float speed = 1f;
         /// <summary>The state that the animator plays as it is enabled, as its controller's default.</summary>
         public string DefaultState;
         /// <summary>The last state that Play asked for.</summary>
@@ -95,22 +83,14 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) { mParameters[name] = value; }
-        public bool GetBool(string name) { return mParameters.TryGetValue(name, out object v) && (bool)v; }
         public void SetTrigger(string name) { mParameters[name] = true; }
-        public void ResetTrigger(string name) { mParameters.Remove(name); }
-        public void SetFloat(string name, float value) { mParameters[name] = value; }
-        public float GetFloat(string name) { return mParameters.TryGetValue(name, out object v) ? (float)v : 0f; }
-        public void SetInteger(string name, int value) { mParameters[name] = value; }
-        public int GetInteger(string name) { return mParameters.TryGetValue(name, out object v) ? (int)v : 0; }
     }
 
     public class Animation : Behaviour
     {
         public bool isPlaying { get; private set; }
         public string LastPlayed { get; private set; }
-        public bool Play() { isPlaying = true; return true; }
         public bool Play(string animation) { LastPlayed = animation; isPlaying = true; return true; }
-        public void Stop() { isPlaying = false; }
     }
 
     public class ParticleSystem : Component
@@ -119,7 +99,6 @@ namespace UnityEngine
         public int particleCount { get { return isPlaying ? 1 : 0; } }
         public void Play(bool withChildren = true) { isPlaying = true; }
         public void Stop(bool withChildren = true) { isPlaying = false; }
-        public void Clear(bool withChildren = true) { }
     }
 
     public class Texture : Object { public int width = 1, height = 1; }
@@ -143,7 +122,6 @@ namespace UnityEngine
         public Material() { }
         public Material(Material source) { color = source.color; mainTextureOffset = source.mainTextureOffset; }
         public void SetTextureOffset(string name, Vector2 offset) { mainTextureOffset = offset; }
-        public void SetColor(string name, Color value) { color = value; }
     }
 
     public class Mesh : Object { }
@@ -164,13 +142,10 @@ namespace UnityEngine
         }
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
-    public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
 
     public class LineRenderer : Renderer
     {
         public float widthMultiplier = 1f;
-        public int positionCount = 2;
         public Vector3[] Positions = new Vector3[8];
         public void SetPosition(int index, Vector3 position)
         {

@@ -22,7 +22,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return frameCount * Step; } }
-        public static float unscaledTime { get { return realtimeSinceStartup; } }
         public static float timeSinceLevelLoad { get { return time - sLevelLoad; } }
         internal static void Advance() { frameCount++; time += deltaTime; }
         internal static void LevelLoaded() { sLevelLoad = time; }
@@ -63,11 +62,9 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return !sFrame.Contains(key) && sPrevious.Contains(key); }
         public static string[] GetJoystickNames() { return new string[0]; }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Debug
     {
@@ -78,21 +75,15 @@ namespace UnityEngine
             Application.Raise(text, type == LogType.Log ? "" : Environment.StackTrace, type);
         }
         public static void Log(object message) { Write(message, LogType.Log); }
-        public static void Log(object message, Object context) { Write(message, LogType.Log); }
-        public static void LogFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Log); }
         public static void LogWarning(object message) { Write(message, LogType.Warning); }
-        public static void LogWarning(object message, Object context) { Write(message, LogType.Warning); }
         public static void LogError(object message) { Write(message, LogType.Error); }
         public static void LogError(object message, Object context) { Write(message, LogType.Error); }
         public static void LogException(Exception e) { Write(e, LogType.Exception); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
     }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, WebGLPlayer }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { OSXEditor, OSXPlayer, IPhonePlayer, Android }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -103,11 +94,7 @@ namespace UnityEngine
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static string identifier { get { return "com.game.arena"; } }
-        public static string version { get { return "1.0"; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static int targetFrameRate { get; set; }
         public static bool QuitRequested { get; private set; }
 
         /// <summary>The game's data folder: GAME_DATA_DIR, or a folder under the user's data; a test
@@ -152,17 +139,9 @@ namespace UnityEngine
         }
         static void Set(string key, string value) { Values[key] = value; Save(); }
         public static void Save() { System.IO.File.WriteAllText(File, JsonSerializer.Serialize(Values)); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetInt(string key, int value) { Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-        public static void SetFloat(string key, float value) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
         public static void SetString(string key, string value) { Set(key, value); }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0)
-        {
-            return Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
-        }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
     }
 
@@ -209,15 +188,12 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1 : 0; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public sealed class WWWForm
     {
         internal List<KeyValuePair<string, string>> Fields = new List<KeyValuePair<string, string>>();
         public void AddField(string name, string value) { Fields.Add(new KeyValuePair<string, string>(name, value)); }
-        public void AddField(string name, int value) { AddField(name, value.ToString()); }
     }
 
     /// <summary>Real HTTP: a GET, or a form POST, done in the background; done when the answer came.</summary>
@@ -236,15 +212,6 @@ namespace UnityEngine
         {
             this.url = url;
             mTask = Run(form == null ? null : new FormUrlEncodedContent(form.Fields));
-        }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
-        {
-            this.url = url;
-            var content = postData == null ? null : new ByteArrayContent(postData);
-            if (content != null && headers != null)
-                foreach (var h in headers) content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-            mTask = Run(content);
         }
 
         async Task Run(HttpContent content)

@@ -7,12 +7,6 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
 
-    public struct Scene
-    {
-        public string name;
-        public bool isLoaded;
-    }
-
     public static class SceneManager
     {
         static readonly Dictionary<string, Action> sBuilders = new Dictionary<string, Action>();
@@ -39,9 +33,6 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static Scene GetActiveScene() { return new Scene { name = Engine.ActiveScene, isLoaded = true }; }
-        public static Scene GetSceneByName(string name) { return new Scene { name = name, isLoaded = sLoaded.Contains(name) }; }
-        public static int sceneCount { get { return sLoaded.Count; } }
 
         internal static void RunPending()
         {

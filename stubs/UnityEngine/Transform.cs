@@ -19,31 +19,6 @@ namespace UnityEngine
         public Transform GetChild(int index) { return Children[index]; }
         public IEnumerator GetEnumerator() { return new List<Transform>(Children).GetEnumerator(); }
         public int GetSiblingIndex() { return mParent == null ? 0 : mParent.Children.IndexOf(this); }
-        public void SetSiblingIndex(int index)
-        {
-            if (mParent == null) return;
-            mParent.Children.Remove(this);
-            mParent.Children.Insert(Mathf.Clamp(index, 0, mParent.Children.Count), this);
-        }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public Transform Find(string path)
-        {
-            Transform t = this;
-            foreach (string part in path.Split('/'))
-            {
-                t = t.Children.Find(c => c.name == part);
-                if (t == null) return null;
-            }
-            return t;
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t.mParent) if (t == other) return true;
-            return false;
-        }
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
         public void SetParent(Transform newParent, bool worldPositionStays)
@@ -88,9 +63,6 @@ namespace UnityEngine
             set { localRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
@@ -106,25 +78,19 @@ namespace UnityEngine
             Vector3 s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
-        public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 worldPosition)
         {
             Vector3 dir = worldPosition - position;
             if (dir.sqrMagnitude > 0) rotation = Quaternion.LookRotation(dir);
         }
-
-        public void Translate(Vector3 translation) { position += rotation * translation; }
-        public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
     }
 
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition;
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
     }
 }

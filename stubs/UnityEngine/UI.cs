@@ -68,29 +68,19 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position;
         public Vector2 pressPosition;
-        public Vector2 delta;
     }
 
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 }
 
 namespace UnityEngine
 {
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
-    public class Canvas : Behaviour
-    {
-        public RenderMode renderMode;
-        public int sortingOrder;
-        public Camera worldCamera;
-    }
+    public class Canvas : Behaviour { }
 
     public class CanvasGroup : Component
     {
@@ -105,7 +95,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
@@ -115,25 +104,18 @@ namespace UnityEngine.UI
     {
         [SerializeField] string mText = "";
         public FontStyle fontStyle;
-        public int fontSize = 14;
         public virtual string text { get { return mText; } set { mText = value ?? ""; } }
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
-        public Type type;
         public float fillAmount = 1f;
-        public bool preserveAspect;
     }
-
-    public class RawImage : MaskableGraphic { public Texture texture; }
 
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
     }
 
     public class Button : Selectable
@@ -146,9 +128,6 @@ namespace UnityEngine.UI
     {
         public bool allowSwitchOff;
         internal List<Toggle> Toggles = new List<Toggle>();
-        public IEnumerable<Toggle> ActiveToggles() { return Toggles.Where(t => t && t.isOn); }
-        public bool AnyTogglesOn() { return ActiveToggles().Any(); }
-        public void SetAllTogglesOff() { foreach (Toggle t in Toggles.ToList()) t.isOn = false; }
     }
 
     public class Toggle : Selectable
@@ -184,7 +163,7 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable
     {
-        [Serializable] public class OptionData { public string text; public Sprite image; public OptionData() { } public OptionData(string text) { this.text = text; } }
+        [Serializable] public class OptionData { public string text; public OptionData() { } public OptionData(string text) { this.text = text; } }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
         [SerializeField] int mValue;
         public List<OptionData> options = new List<OptionData>();
@@ -204,7 +183,6 @@ namespace UnityEngine.UI
             }
         }
         public void AddOptions(List<string> names) { options.AddRange(names.Select(n => new OptionData(n))); }
-        public void ClearOptions() { options.Clear(); }
     }
 
     public class Scrollbar : Selectable
@@ -212,7 +190,6 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
         [SerializeField] float mValue;
         public ScrollEvent onValueChanged = new ScrollEvent();
-        public float size = 0.2f;
         public float value
         {
             get { return mValue; }
@@ -220,15 +197,10 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable { public float value, minValue, maxValue = 1f; }
-
     public class ScrollRect : UIBehaviour
     {
-        public RectTransform content;
         public RectTransform viewport;
-        public bool horizontal = true, vertical = true;
         public float verticalNormalizedPosition = 1f;
-        public float horizontalNormalizedPosition;
     }
 
     public class InputField : Selectable
@@ -239,11 +211,7 @@ namespace UnityEngine.UI
 
     public class LayoutGroup : UIBehaviour { }
     public class VerticalLayoutGroup : LayoutGroup { }
-    public class HorizontalLayoutGroup : LayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup { }
     public class ContentSizeFitter : UIBehaviour { }
-    public class LayoutElement : UIBehaviour { }
-    public class Mask : UIBehaviour { }
 }
 
 namespace TMPro
@@ -251,10 +219,8 @@ namespace TMPro
     public class TMP_Text : UnityEngine.UI.MaskableGraphic
     {
         [UnityEngine.SerializeField] string mText = "";
-        public float fontSize = 36;
         public virtual string text { get { return mText; } set { mText = value ?? ""; } }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 }
