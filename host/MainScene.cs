@@ -198,10 +198,16 @@ public static class MainScene
     static void WeaponsScreen(MenuManager manager, Transform screen)
     {
         manager.WeaponBox = Add<UIWeaponBox>("WeaponBox", screen);
+        manager.WeaponBox.ProgressBars = new List<UIProgressBar>();
         for (int i = 0; i < Prefabs.Weapons.Count; i++)
         {
             int index = i;
-            Button("Weapon " + Prefabs.Weapons[i].name, screen, () => manager.WeaponBox.SelectWeapon(index));
+            string name = Prefabs.Weapons[i].name;
+            Button("Weapon " + name, screen, () => manager.WeaponBox.SelectWeapon(index));
+            Button("Upgrade " + name, screen, () => manager.WeaponBox.UpgradeWeapon(index));
+            UIProgressBar bar = Add<UIProgressBar>("Progress " + name, screen);
+            bar.Text = Text("Cards " + name, bar.transform);
+            manager.WeaponBox.ProgressBars.Add(bar);
         }
     }
 

@@ -185,7 +185,13 @@ public static class Prefabs
             slot.LevelIcons = new List<UILevelIcon> { Add<UILevelIcon>("Level1", go.transform), Add<UILevelIcon>("Level2", go.transform), Add<UILevelIcon>("Level3", go.transform) };
             slot.ProgressBar = Add<UIAchievementBar>("ProgressBar", go.transform);
             slot.Reward = Add<UIAchievementReward>("Reward", go.transform);
+            // An icon and a value a kind of reward: what the slot's tier pays.
             slot.Reward.Rewards = new List<UIAchievementReward.AchievementReward>();
+            foreach (UIAchievementReward.AcvRewardType type in System.Enum.GetValues(typeof(UIAchievementReward.AcvRewardType)))
+            {
+                Image icon = Add<Image>(type + "Icon", slot.Reward.transform);
+                slot.Reward.Rewards.Add(new UIAchievementReward.AchievementReward { Type = type, Icon = icon, Value = Text(type.ToString(), icon.transform) });
+            }
         });
 
         FriendRow = Prefab("FriendRow", go =>

@@ -418,6 +418,26 @@ public class PlayerData : MonoBehaviour
         RaiseWeapons(false);
     }
 
+    /// <summary>
+    /// Spends the cards and medals of the weapon's next level and takes that level, which the
+    /// backend keeps in "WeaponLevels".
+    /// </summary>
+    public void UpgradeWeapon(WeaponInfo weapon, WeaponUpgrade upgrade)
+    {
+        weapon.Count -= upgrade.CardsRequired;
+        weapon.Level = GetWeaponLevel(weapon.Name) + 1;
+        mWeaponLevels[weapon.Name] = weapon.Level;
+        SubstractMedals(upgrade.MedalsRequired);
+        if (!IsGuest)
+        {
+            PlayFabServer.Get.AddCurrency("MD", -upgrade.MedalsRequired);
+            PlayFabServer.Get.AddFragments(weapon.Id, -upgrade.CardsRequired);
+            WeaponLevel[] levels = mWeaponLevels.Select(l => new WeaponLevel { Name = l.Key, Level = l.Value }).ToArray();
+            PlayFabServer.Get.UpdateUserData(new Dictionary<string, string> { { "WeaponLevels", Serialization.ObjectToString(new Wrapper<WeaponLevel> { Items = levels }) } });
+        }
+        RaiseWeapons(false);
+    }
+
     void RaiseSkins(bool refresh)
     {
         if (SkinsUpdated != null)

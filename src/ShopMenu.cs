@@ -154,6 +154,7 @@ public class ShopMenu : Menu
 			this.FragmentsGrid.GetChild(i).gameObject.SetActive(true);
 			this.FragmentsGrid.GetChild(i).GetComponent<UIFragmentShop>().Init(i);
 		}
+		this.BigBundleShop.Init(PlayerData.Get.MyUserData.ShopBundle);
 	}
 
 	public void UpdateLittleBundle()
@@ -303,6 +304,7 @@ public class ShopMenu : Menu
 		PlayerData.Get.MyUserData.OffersBought[2] = 0;
 		PlayerData.Get.MyUserData.LastUpdate = PlayerData.Get.ServerTime;
 		PlayerData.Get.MyUserData.BundleBought = false;
+		PlayerData.Get.MyUserData.ShopBundle = UIBigBundleShop.GenerateShopBundle();
 		dictionary.Add("FirstOffer", PlayerData.Get.MyUserData.Offers[0].ToString());
 		dictionary.Add("SecondOffer", PlayerData.Get.MyUserData.Offers[1].ToString());
 		dictionary.Add("ThirdOffer", PlayerData.Get.MyUserData.Offers[2].ToString());

@@ -13,6 +13,16 @@ public class UISkinBox : MonoBehaviour
         Refresh();
     }
 
+    private void Start()
+    {
+        PlayerData.Get.PlayerLogged += Refresh;
+    }
+
+    private void OnDestroy()
+    {
+        PlayerData.Get.PlayerLogged -= Refresh;
+    }
+
     public void SelectSkin(int index)
     {
         Skin skin = SkinsManager.Get.Skins[index];

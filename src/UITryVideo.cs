@@ -60,7 +60,6 @@ public class UITryVideo : MonoBehaviour
         PlayerData.Get.MyUserData.LastTryWeapon = DateTime.UtcNow;
         PlayFabServer.Get.UpdateUserData(new Dictionary<string, string>
         {
-            { "TryWeapon", mWeapon.ToString() },
             { "LastTryWeapon", PlayerData.Get.MyUserData.LastTryWeapon.ToString() },
         });
         gameObject.SetActive(false);

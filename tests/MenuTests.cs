@@ -102,6 +102,62 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void TheBigBundleIsRefusedWithoutItsGemsAndWithThemGivesWhatItShows()
+    {
+        StartLoggedIn();
+        Play("click ShopToggle\nwait 0.5");
+        ShopBundle bundle = PlayerData.Get.MyUserData.ShopBundle;
+        Assert.Contains("Price: " + bundle.Price, Screen());
+        Play("click Buy BigBundle\nwait 0.2");
+        Assert.False(Find<UIShopPopup>() != null && Find<UIShopPopup>().gameObject.activeInHierarchy);
+
+        TitleServer.AddCurrency(PlayFabServer.Get.PlayFabId, "HD", bundle.Price);
+        PlayFabServer.Get.GetInventory();
+        Play("wait 0.5\nclick Buy BigBundle\nclick Confirm\nwait 1");
+        Assert.Equal(100, Gems);
+        Restart();
+        Engine.Run(1);
+        Play("click Facebook\nwait 1");
+        Assert.True(PlayerData.Get.MyUserData.BundleBought);
+        Assert.Equal(100, Gems);
+        BundleItem skin = bundle.Content.Single(i => i.Type == BundleItemType.Skin);
+        Assert.True(PlayerData.Get.HasSkin(SkinsManager.Get.Skins[skin.Index].Name));
+        BundleItem cards = bundle.Content.Single(i => i.Type == BundleItemType.Weapon);
+        Assert.Equal(cards.Quantity, PlayerData.Get.GetWeaponInfo(WeaponsManager.Get.Weapons[cards.Index].name).Count);
+        Assert.Equal(200 + bundle.Content.Single(i => i.Type == BundleItemType.SoftCurrency).Quantity, Medals);
+        Assert.NotEmpty(PlayerData.Get.Inventory.Chests);
+    }
+
+    [Fact]
+    public void AWeaponWithItsCardsAndMedalsIsUpgradedAndOneWithoutIsRefused()
+    {
+        StartLoggedIn();
+        WeaponUpgrade upgrade = WeaponsManager.Get.CommonUpgrades[0];
+        Play("click WeaponsToggle\nwait 0.5\nclick Upgrade Pistol\nwait 0.5");
+        Assert.Equal(1, WeaponsManager.Get.GetWeaponLevel(0));
+        Assert.Equal(200, Medals);
+
+        string pistol = PlayerData.Get.GetWeaponInfo("Pistol").Id;
+        PlayFab.CloudScript.Run(PlayFabServer.Get.PlayFabId, "AddFragments", new Dictionary<string, object> { { "ItemInstanceId", pistol }, { "Count", upgrade.CardsRequired } });
+        PlayFabServer.Get.GetInventory();
+        TopBar bar = Find<TopBar>();
+        Play("wait 0.5");
+        Assert.Equal("1", bar.WeaponsUpgradeNotificationsText.text);
+        Play("click Upgrade Pistol\nwait 0.5");
+        Assert.Equal(2, WeaponsManager.Get.GetWeaponLevel(0));
+        Assert.Equal(200 - upgrade.MedalsRequired, Medals);
+        Assert.Equal("0", bar.WeaponsUpgradeNotificationsText.text);
+        Assert.Contains("Cards Pistol: 1 / " + WeaponsManager.Get.CommonUpgrades[1].CardsRequired, Screen());
+
+        Restart();
+        Engine.Run(1);
+        Play("click Facebook\nwait 1");
+        Assert.Equal(2, WeaponsManager.Get.GetWeaponLevel(0));
+        Assert.Equal(1, PlayerData.Get.GetWeaponInfo("Pistol").Count);
+        Assert.Equal(200 - upgrade.MedalsRequired, Medals);
+    }
+
+    [Fact]
     public void AGemPackIsNotSoldUnpaidAndAPaidOneIsRefusedByTheReceiptCheck()
     {
         StartLoggedIn();
