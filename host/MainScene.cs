@@ -126,6 +126,7 @@ public static class MainScene
     {
         Dropdown d = Add<Dropdown>(name, parent);
         d.AddOptions(options);
+        d.captionText = Text(name.Replace("Dropdown", ""), d.transform, options[0]);
         d.onValueChanged.AddListener(v => onChange(d));
         return d;
     }
@@ -141,6 +142,15 @@ public static class MainScene
         weapons = Toggle("WeaponsToggle", bar, group, on => manager.GoToWeapons(weapons));
         shop = Toggle("ShopToggle", bar, group, on => manager.GoToShop(shop));
         leaderboards = Toggle("LeaderboardsToggle", bar, group, on => manager.GoToLeaderboards(leaderboards));
+        // Each toggle's label is bold while it is on.
+        foreach (Toggle toggle in new[] { manager.MainMenu.GetComponent<Toggle>(), heroes, weapons, shop, leaderboards })
+        {
+            UIFontSwitcher font = Add<UIFontSwitcher>("Label", toggle.transform);
+            font.Label = font.gameObject.AddComponent<Text>();
+            font.Label.text = toggle.name.Replace("Toggle", "");
+            toggle.onValueChanged.AddListener(on => { if (on) font.SwitchToBold(); else font.SwitchToNormal(); });
+            if (toggle.isOn) font.SwitchToBold();
+        }
         Counter("Gems", bar, UICounter.CurrencyType.Gems);
         Counter("Medals", bar, UICounter.CurrencyType.Medals);
     }
@@ -151,6 +161,7 @@ public static class MainScene
         Button("Facebook", screen, () => Login.Get.FacebookConnect());
         Button("Google", screen, () => Login.Get.GoogleConnect());
         manager.Version = Tmp("Version", screen);
+        SocialLinks(screen);
         manager.PlayBox = Add<UIPlayBox>("PlayBox", screen);
 
         PlayerSlot slot = Add<PlayerSlot>("PlayerSlot", screen);
@@ -176,6 +187,25 @@ public static class MainScene
 
         Tutorial tutorial = Add<Tutorial>("Tutorial", screen);
         tutorial.gameObject.AddComponent<Image>();
+    }
+
+    /// <summary>The links to the game's pages, the full screen switch, the build and the page's like.</summary>
+    static void SocialLinks(Transform screen)
+    {
+        SocialMediaLinks links = Add<SocialMediaLinks>("SocialLinks", screen);
+        Button("Feedback", links.transform, links.OnClickFeedback);
+        Button("GamesPortal", links.transform, links.OnClickMiniclip);
+        Button("Twitter", links.transform, links.OnClickTwitter);
+        Button("FacebookPage", links.transform, links.OnClickFacebook);
+        Button("YouTube", links.transform, links.OnClickYoutube);
+        Button("Forum", links.transform, links.OnClickForumSquaddio);
+        Button("Wiki", links.transform, links.OnClickWikiSquaddio);
+        Button("FullScreen", links.transform, links.OnClickFullscreen);
+        Button version = Button("BuildVersion", links.transform, links.OnClickVersion);
+        links.Version = version.gameObject.AddComponent<Text>();
+        links.Version.text = "1.0 © Dorvovio";
+        Button("Like", links.transform, () => links.OnClickSocialMediaLinks("facebook,like"));
+        Button("Unlike", links.transform, () => links.OnClickSocialMediaLinks("facebook,unlike"));
     }
 
     static void Counter(string name, Transform parent, UICounter.CurrencyType type)

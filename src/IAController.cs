@@ -331,7 +331,7 @@ public class IAController : Character
 		}
 
 		// Kill stats are recorded only on the client whose local player dealt the killing hit.
-		if (Game.Get.MyPlayer == attacker)
+		if (attacker != null && Game.Get.MyPlayer == attacker)
 		{
 			if (HP <= 0)
 			{

@@ -56,6 +56,10 @@ public class Matchmaking : Photon.MonoBehaviour
 
         sInstance = this;
 
+        // A region chosen at an earlier start is kept: the popup asks once.
+        if (PlayerPrefs.GetInt("RegionSet") == 1)
+            RegionsPopup.SetActive(false);
+
         // autoJoinLobby makes OnJoinedLobby fire after connecting, and that starts matchmaking.
         PhotonNetwork.logLevel = LogLevel;
         PhotonNetwork.autoJoinLobby = true;

@@ -128,6 +128,10 @@ public class MenuManager : MonoBehaviour
     void Start()
     {
         Version.text = PlayerData.Get.Version + " © Dorvovio";
+        // The map and mode of the last start.
+        MapDropdown.value = int.Parse(PlayerData.Get.MyCookieData.Map);
+        ModeDropdown.value = int.Parse(PlayerData.Get.MyCookieData.Mode);
+        BuddyXp.Get.Enabled = ModeDropdown.value == 1;
         // The chosen map's arena stands behind the menu.
         StartCoroutine(ChangeMap(false));
     }

@@ -121,6 +121,7 @@ public class PlayFabServer : MonoBehaviour
         data.IsGuest = guest;
         data.NewUser = result.NewlyCreated;
         data.LoginTime = DateTime.UtcNow;
+        AnalyticsEvents.Get.LogSuccessConnectionEvent();
 
         UpdateUserData(new Dictionary<string, string> { { "LoginTime", data.LoginTime.ToString() } });
 

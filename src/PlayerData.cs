@@ -209,6 +209,7 @@ public class PlayerData : MonoBehaviour
         CurrentDailyRewardInfo = new DailyRewardInfo();
         mWeaponLevels = new Dictionary<string, int>();
         GameData.Get.Dailies = new List<DailyObjective>();
+        NickName = null;
     }
 
     /// <summary>

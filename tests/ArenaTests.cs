@@ -58,7 +58,8 @@ public class ArenaTests : GameTest
     {
         PlayerController player = StartMatch();
         Play("wait 13");
-        IAController enemy = Spawner(0).SpawnTransorm.GetComponentsInChildren<IAController>().First();
+        // A kamikaze chases; a shooter that sees the player stops to fire.
+        IAController enemy = Spawner(0).SpawnTransorm.GetComponentsInChildren<KamikazeIA>().First();
         enemy.transform.position = player.transform.position + new Vector3(80, 0, 0);
         float distance = (enemy.transform.position - player.transform.position).magnitude;
         Play("wait 1");

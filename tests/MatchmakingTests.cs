@@ -35,6 +35,26 @@ public class MatchmakingTests : GameTest
     }
 
     [Fact]
+    public void TheRegionMapAndModeChosenAreThoseOfTheNextStart()
+    {
+        TutorialDone();
+        Start();
+        Engine.Run(1);
+        Assert.Contains("Region us", Screen());
+        Play("click Region us\npick MapDropdown 1\nwait 1\npick ModeDropdown 1\nwait 1");
+
+        Restart();
+        Engine.Run(1);
+        Assert.DoesNotContain("Region us", Screen());
+        Assert.Equal(1, MenuManager.Get.MapDropdown.value);
+        Assert.Equal(1, MenuManager.Get.ModeDropdown.value);
+        Assert.True(BuddyXp.Get.Enabled);
+        Assert.Equal("Arena02", DorvovioSceneManager.Get.CurrentScene);
+        Play("click Play\nwait 0.2");
+        Assert.Equal(CloudRegionCode.us, PhotonNetwork.networkingPeer.CloudRegion);
+    }
+
+    [Fact]
     public void RoomCarriesTheMmrTierOfTheLevelAndTheMap()
     {
         Start();

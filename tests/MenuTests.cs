@@ -42,11 +42,25 @@ public class MenuTests : GameTest
         Assert.False(MenuManager.Get.WaitingCanvas.activeSelf);
         string facebook = PlayerData.Get.UserId;
 
-        Login.Get.HandleGoogleLoginResult("g-42|bob@example.com|token");
-        Engine.Run(1);
+        // The page's Google sign-in answers an error without a user, the account with one.
+        Play("click Google\nwait 1");
+        Assert.Equal(facebook, PlayerData.Get.UserId);
+        Assert.False(MenuManager.Get.WaitingCanvas.activeSelf);
+        System.Environment.SetEnvironmentVariable("GOOGLE_USER_ID", "g-42");
+        System.Environment.SetEnvironmentVariable("GOOGLE_EMAIL", "bob@example.com");
+        try
+        {
+            Play("click Google\nwait 1");
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("GOOGLE_USER_ID", null);
+            System.Environment.SetEnvironmentVariable("GOOGLE_EMAIL", null);
+        }
         Assert.NotEqual(facebook, PlayerData.Get.UserId);
         Assert.StartsWith("bob#", PlayerData.Get.Name);
         Assert.False(PlayerData.Get.IsGuest);
+        Assert.False(MenuManager.Get.WaitingCanvas.activeSelf);
 
         Play("click Facebook\nwait 1");
         Assert.Equal(facebook, PlayerData.Get.UserId);

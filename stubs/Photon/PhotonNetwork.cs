@@ -93,7 +93,12 @@ public class NetworkingPeer
 
 public class PhotonHandler : UnityEngine.MonoBehaviour
 {
-    public static CloudRegionCode BestRegionCodeInPreferences { get; set; } = CloudRegionCode.eu;
+    /// <summary>Kept in the player's preferences, as PUN keeps it: eu until a region is chosen.</summary>
+    public static CloudRegionCode BestRegionCodeInPreferences
+    {
+        get { return (CloudRegionCode)PlayerPrefs.GetInt("PUNCloudBestRegion", (int)CloudRegionCode.eu); }
+        set { PlayerPrefs.SetInt("PUNCloudBestRegion", (int)value); }
+    }
 }
 
 public static class PhotonNetwork

@@ -116,6 +116,8 @@ namespace UnityEngine
         public static void ExternalCall(string function, params object[] args)
         {
             Console.WriteLine("[ExternalCall] " + function + "(" + string.Join(", ", args) + ")");
+            // The web page's functions that a stand-in plays.
+            if (function == "clickLoginGoogle") Google.GoogleSignIn.SignIn();
         }
         public static void Quit() { QuitRequested = true; Console.WriteLine("[Quit]"); }
     }
