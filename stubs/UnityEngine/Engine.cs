@@ -250,7 +250,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { Owner = owner, Root = routine };
+            var c = new Coroutine { Owner = owner };
             c.Stack.Push(routine);
             if (!owner.gameObject.activeInHierarchy)
             {
@@ -299,18 +299,13 @@ namespace UnityEngine
                 if (!c.Done && c.Owner && c.Owner.gameObject.activeInHierarchy && sCoroutines.Contains(c)) Advance(c);
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine, IEnumerator root)
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine)
         {
-            foreach (var c in sCoroutines.Where(c => c.Owner == owner && (routine == null && root == null || c == routine || c.Root == root)).ToList())
+            foreach (var c in sCoroutines.Where(c => c.Owner == owner && (routine == null || c == routine)).ToList())
             {
                 c.Done = true;
                 sCoroutines.Remove(c);
             }
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, string name)
-        {
-            foreach (var c in sCoroutines.Where(c => c.Owner == owner && c.Name == name).ToList()) { c.Done = true; sCoroutines.Remove(c); }
         }
 
         internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
