@@ -13,7 +13,7 @@ public static class Prefabs
     public static List<Skin> Skins;
     public static GameObject Fx, Explosion, MedalGauge, LeaderboardSlot, AchievementSlot, FriendRow, TutorialStep, KilledBy;
     public static GameObject MenuMedal, MenuGem, MenuSkin;
-    public static List<string> PowerUps = new List<string> { "Life", "Shield", "DamageUp" };
+    public static List<string> PowerUps = new List<string> { "Life", "Shield", "DamageUp", "Medal" };
     public static GameObject Kamikaze, Shooter;
 
     static readonly (string name, RewardRarity rarity, float period, float damage, int ammo, int extra, float speed)[] sWeapons =

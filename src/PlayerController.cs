@@ -180,6 +180,11 @@ public class PlayerController : Character
     {
         base.Update();
 
+        if (State == PlayerState.Alive && LobbyPlayer != null && LobbyPlayer.IsLeader)
+        {
+            LobbyPlayer.Stats.TimeWithCrown += Time.deltaTime;
+        }
+
         if (State != PlayerState.Alive || !MyPhotonView.isMine)
         {
             return;
@@ -469,6 +474,10 @@ public class PlayerController : Character
             if (UIGameCamera.Get != null && killer.LobbyPlayer != null && LobbyPlayer != null)
             {
                 UIGameCamera.Get.KilledBy.AddKill(killer.LobbyPlayer.Nickname + " > " + LobbyPlayer.Nickname);
+            }
+            if (BuddyXp.Get != null && killer.MyPhotonView.isMine && !killer.IsIA)
+            {
+                killer.MyPhotonView.RPC("AddBuddyXP", PhotonTargets.All, BuddyXp.Get.XpByKill, false);
             }
         }
 

@@ -433,8 +433,8 @@ public class UIResults : Menu
         CurrentLevel.text = PlayerData.Get.StatsData.Level.ToString();
         NextLevel.text = (PlayerData.Get.StatsData.Level+1).ToString();
 
-        minutes = Mathf.FloorToInt(mStats.TimeInLeaderboard / 60);
-        seconds = Mathf.FloorToInt(mStats.TimeInLeaderboard - minutes * 60);
+        minutes = Mathf.FloorToInt(mStats.TimeWithCrown / 60);
+        seconds = Mathf.FloorToInt(mStats.TimeWithCrown - minutes * 60);
         LeaderboardTime.text = string.Format("{0:00}:{1:00}", minutes, seconds);
 
         Kills.text = mStats.Kills.ToString();

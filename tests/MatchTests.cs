@@ -99,6 +99,46 @@ public class MatchTests : GameTest
     }
 
     [Fact]
+    public void TheLeadersTimeWithTheCrownShowsInTheResultsAndOnItsBoard()
+    {
+        PlayerController player = StartMatch();
+        player.Immune = true;
+        player.LobbyPlayer.Stats.Score = TitleData.Get.ScoreXP.LeaderScore;
+        LobbyRoom.Get.OrderPlayersByScore();
+        Assert.True(player.LobbyPlayer.IsLeader);
+        Play("wait 3.5");
+        player.Immune = false;
+        player.Hit(null, 1000, Vector3.zero);
+        Play("wait 6");
+        Assert.Contains("LeaderboardTime: 00:03", Screen());
+        Play("click Menu\nwait 3\nclick Menu\nwait 2\nclick LeaderboardsToggle\nwait 1\nclick TimeWithCrown\nwait 1");
+        Assert.Contains("OwnStat: 00:03", Screen());
+    }
+
+    [Fact]
+    public void AnEnemysMedalPickedUpCountsOnTheHudAndIsThePlayersAtTheNextStart()
+    {
+        PlayerController player = StartMatch();
+        int medals = PlayerData.Get.Currencies.Medals;
+        PowerUp medal = null;
+        for (int i = 0; i < 40 && medal == null; i++)
+        {
+            GameObject enemy = PhotonNetwork.InstantiateSceneObject("Kamikaze", player.transform.position + new Vector3(0, 0, 150), Quaternion.identity, 0, new object[] { 0, 0 });
+            enemy.GetComponent<IAController>().DropChance = 1;
+            enemy.GetComponent<IAController>().Hit(player, 1000, Vector3.zero);
+            Play("wait 0.1");
+            medal = Game.Get.PowerUpsRoot.GetComponentsInChildren<PowerUp>().FirstOrDefault(p => p.PowerUpType == PowerUp.Type.Medal);
+        }
+        player.transform.position = medal.transform.position;
+        Play("wait 1");
+        Assert.Contains("Medals: 5", Screen());
+        Assert.Equal(medals + 5, PlayerData.Get.Currencies.Medals);
+        Restart();
+        Engine.Run(1);
+        Assert.Equal(medals + 5, PlayerData.Get.Currencies.Medals);
+    }
+
+    [Fact]
     public void ShieldTakesDamageFirstSpawnProtectsAndZeroHpKillsForTheAttacker()
     {
         PlayerController player = StartMatch();
