@@ -406,6 +406,8 @@ public static class MainScene
 
         Button("Respawn", screen, results.OnClickRespawn);
         Button("Menu", screen, results.OnClickMenu);
+        Button("Google", screen, results.OnClickGoogle);
+        Button("Facebook", screen, results.OnClickFacebook);
     }
 
     static void ChestScreen(Transform screen)

@@ -329,7 +329,9 @@ public class AchievementManager : MonoBehaviour
         {
             if (a.Type == type)
             {
-                if (a.UpdateValue(value) && a.CanClaim())
+                // One already claimable is counted already.
+                bool counted = a.CanClaim();
+                if (a.UpdateValue(value) && a.CanClaim() && !counted)
                 {
                     NumberClaim++;
                 }
@@ -367,7 +369,8 @@ public class AchievementManager : MonoBehaviour
 
     private void OnAchievementsReceived(List<string> achievements)
     {
-        // Replaces the whole list on each receive.
+        // Replaces the whole list on each receive, and the badge count with it.
+        NumberClaim = 0;
         if (AcvDatas == null)
         {
             AcvDatas = new List<AchievementData>();

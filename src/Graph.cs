@@ -233,6 +233,11 @@ public class Graph
             while (stack.Count > 0)
             {
                 var current = stack.Pop();
+                // A circle of a cycle is pushed by each of its neighbours; it counts once.
+                if (current.Composante != 0)
+                {
+                    continue;
+                }
                 composanteCount++;
                 current.Composante = composanteId;
                 for (int j = 0; j < current.Edges.Count; j++)
@@ -275,6 +280,13 @@ public class Graph
                 }
                 mNodes.RemoveAt(i);
             }
+        }
+        // The tree is built anew so that the nearest search finds only the circles kept.
+        mNodeTree = new KDTree();
+        for (int i = 0; i < mNodes.Count; i++)
+        {
+            float[] pos = { mNodes[i].Position.x, mNodes[i].Position.y };
+            mNodeTree.Add(pos, mNodes[i].Id, mNodes[i].Radius);
         }
     }
 

@@ -185,9 +185,12 @@ public class IAController : Character
 	protected virtual void LateUpdate()
 	{
 		// While asleep the effect follows the body and no steering runs.
-		if (mSleeping && mSleepingFX != null)
+		if (mSleeping)
 		{
-			mSleepingFX.transform.position = transform.position + SleepingFxOffset;
+			if (mSleepingFX != null)
+			{
+				mSleepingFX.transform.position = transform.position + SleepingFxOffset;
+			}
 			return;
 		}
 
@@ -455,7 +458,8 @@ public class IAController : Character
 		float distance = 0;
 		float bestDistance = 0;
 		Vector3 player = mPlayer.transform.position;
-		result = Vector3.zero;
+		// With every step obstructed the point itself is kept, so a cornered enemy stays put.
+		result = point;
 		for (int i = 0; i < steps.Count; i++)
 		{
 			Vector3 step0 = steps[i];

@@ -66,6 +66,7 @@ public class LavaPuddle : MonoBehaviour
 			if (!player)
 			{
 				mTargets.Remove(player);
+				i--;
 			}
 			else if (player.MyPhotonView.isMine)
 			{

@@ -12,11 +12,13 @@ public class MRTIA : Character
 	private bool mRunning;
 
 	private bool mDead;
+	private float mOffset;
 	private float JumpAnimationLenght = 0.5f;
 
 	protected override void Awake()
 	{
 		mWeapon = GetComponent<Weapon>();
+		mOffset = Offset;
 	}
 
 	/// <summary>
@@ -56,10 +58,12 @@ public class MRTIA : Character
 	public void Init(int index, PlayerController player)
 	{
 		// Index 0 mirrors the offset to the player's other side.
+		Offset = mOffset;
 		if (index == 0) {
 			Offset = -Offset;
 		}
 		mPlayer = player;
+		mDead = false;
 		mWeapon.SetOwner(mPlayer, false, false);
 
 		LegsAnimator.Play("A_All_Jump");
@@ -74,6 +78,10 @@ public class MRTIA : Character
 	
 	public void Die()
 	{
+		if (mDead) {
+			return;
+		}
+		mDead = true;
 		LegsAnimator.Play("A_All_Jump");
 			StartCoroutine(DestroyGameObject());
 	}

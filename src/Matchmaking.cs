@@ -140,10 +140,12 @@ public class Matchmaking : Photon.MonoBehaviour
                 PhotonNetwork.ConnectUsingSettings(lVersionName);
         }
         //already connected
+        else if (!PhotonNetwork.inRoom)
+            LaunchMatchMaking();
         else if (LobbyRoom.Get.MyPlayer == null)
         {
-            // When already connected, the first missing step is taken: lobby player, then game
-            // player, then joining the named room.
+            // When already connected, the first missing step is taken: a room, lobby player, then
+            // game player, then joining the named room.
             mCreatePlayer = true;
             CreateLobbyPlayer();
         }
@@ -273,7 +275,7 @@ public class Matchmaking : Photon.MonoBehaviour
                 CreateRoom();
             }
 
-            if (!string.IsNullOrEmpty(mRoomName))
+            else if (!string.IsNullOrEmpty(mRoomName))
                 PhotonNetwork.JoinRoom(mRoomName);
             else
             {
@@ -284,13 +286,14 @@ public class Matchmaking : Photon.MonoBehaviour
                 // share a random room.
                 InHighPingRoom = PhotonNetwork.networkingPeer.RoundTripTime > PING_LIMIT;
 
-                // All four properties and the room size must match exactly. When nothing matches,
+                // All five properties and the room size must match exactly. When nothing matches,
                 // OnPhotonRandomJoinFailed creates a room with the same values. Photon filters
                 // only on keys listed in CustomRoomPropertiesForLobby.
                 PhotonNetwork.JoinRandomRoom(new ExitGames.Client.Photon.Hashtable()
                 {
                     { "mmr", CurrentMMR },
                     { "map", DorvovioSceneManager.Get.SceneIndex },
+                    { "mode", MenuManager.Get.ModeDropdown.value },
                     { "highping", InHighPingRoom },
                     { "alternativecamera", PlayerData.Get.AlternativeCameraAndSpeed },
                 }, (byte)TitleData.Get.MaxRoomPlayers);
@@ -343,6 +346,7 @@ public class Matchmaking : Photon.MonoBehaviour
         lRoomOptions.CustomRoomProperties = new ExitGames.Client.Photon.Hashtable();
         lRoomOptions.CustomRoomProperties["mmr"] = CurrentMMR;
         lRoomOptions.CustomRoomProperties["map"] = DorvovioSceneManager.Get.SceneIndex;
+        lRoomOptions.CustomRoomProperties["mode"] = MenuManager.Get.ModeDropdown.value;
         lRoomOptions.CustomRoomProperties["highping"] = InHighPingRoom;
         lRoomOptions.CustomRoomProperties["alternativecamera"] = PlayerData.Get.AlternativeCameraAndSpeed;
 
@@ -376,7 +380,7 @@ public class Matchmaking : Photon.MonoBehaviour
         //On set les properties des rooms
         ExitGames.Client.Photon.Hashtable lRoomProperties = new ExitGames.Client.Photon.Hashtable
         {
-            { "MMR", 0 },
+            { "mmr", CurrentMMR },
             { "info", PlayerData.Get.Name + DateTime.UtcNow.ToString("s") }
         };
 
@@ -385,7 +389,7 @@ public class Matchmaking : Photon.MonoBehaviour
 
     /// <summary>
     /// Only the master client changes IsOpen: the room closes at MaxRoomPlayers and reopens when
-    /// the count drops below it.
+    /// the count drops below it, unless CloseRoom marked it started.
     /// </summary>
     private void UpdateRoom()
     {
@@ -397,7 +401,7 @@ public class Matchmaking : Photon.MonoBehaviour
             if (PhotonNetwork.isMasterClient)
                 lRoom.IsOpen = false;
         }
-        else if (PhotonNetwork.isMasterClient)
+        else if (PhotonNetwork.isMasterClient && !lRoom.CustomProperties.ContainsKey("started"))
             lRoom.IsOpen = true;
     }
 

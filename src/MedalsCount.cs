@@ -10,7 +10,7 @@ public class MedalsCount : MonoBehaviour
         // PlayerData must already exist when this wakes. The handler ignores its arguments and
         // re-reads the stored total.
         PlayerData.Get.MedalsUpdated += Player_MedalsUpdated;
-        Medals.text = PlayerData.Get.Currencies.Medals.ToString();
+        Player_MedalsUpdated(PlayerData.Get.Currencies.Medals, true);
     }
 
     private void OnDestroy()

@@ -200,13 +200,14 @@ public class MenuManager : MonoBehaviour
 
         if (mVideoCount == TitleData.Get.Economy.DeathsBeforeVideoAd && !PlayerData.Get.NoAds)
         {
+            // The count starts again whether or not an ad could be shown.
+            mVideoCount = 0;
             if (AdsManager.Get.ShowInterstitial("Interstitial"))
             {
                 AdsManager.Get.InsterstitialCompleted += Get_InsterstitialCompleted;
                 Sound.Get.ChangeMusicVolume(0.0f);
-                mVideoCount = 0;
+                return true;
             }
-            return true;
         }
         return false;
     }
@@ -338,13 +339,13 @@ public class MenuManager : MonoBehaviour
 
         CloseLoadOut();
 
-        if (mSwipeOut != null)
+        if (mSwipeIn != null)
         {
             StopCoroutine(mSwipeIn);
             mSwipeInTransform.localPosition = Vector3.zero;
         }
 
-        if (mSwipeIn != null)
+        if (mSwipeOut != null)
         {
             StopCoroutine(mSwipeOut);
 

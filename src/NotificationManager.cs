@@ -126,7 +126,7 @@ public class NotificationManager : MonoBehaviour
                 break;
 
             case RequestEnum.LevelUp:
-                ShowLevelUpNotif();
+                CloseLevelUpNotif();
                 break;
 
         }

@@ -112,6 +112,7 @@ public class PerkBrambo : Perk
         Collider targetCollider = null;
         Transform target = null;
         Vector3 direction = mDirection;
+        Vector3 heading = mDirection;
         float lifeTime = 0.0f;
         float startTime = Time.timeSinceLevelLoad;
         while (true)
@@ -152,10 +153,9 @@ public class PerkBrambo : Perk
                     DestroyRocket(rocket);
                     yield break;
                 }
-                // mDirection is one field shared by every rocket, so a homing rocket also shifts
-                // the others' base heading.
-                mDirection = target.position + Projectile.TargetHeight * Vector3.up - rocket.transform.position;
-                mDirection.Normalize();
+                // Each rocket homes on its own heading; the others keep theirs.
+                heading = target.position + Projectile.TargetHeight * Vector3.up - rocket.transform.position;
+                heading.Normalize();
             }
             else
             {
@@ -180,7 +180,7 @@ public class PerkBrambo : Perk
                 }
             }
             // Sideways sine weave along the rocket's right axis, with a random phase per rocket.
-            direction = mDirection + AngleForce * Mathf.Sin(angleOffset) * rocket.transform.right;
+            direction = heading + AngleForce * Mathf.Sin(angleOffset) * rocket.transform.right;
             angleOffset += AngleSpeed * Time.deltaTime;
 
             rocket.transform.LookAt(rocket.transform.position + direction);

@@ -82,6 +82,7 @@ public class PerkBulma : Perk
             if (!player)
             {
                 mTargets.Remove(player);
+                i--;
             }
             else if (!player.IsFullHP && player.State == PlayerController.PlayerState.Alive)
             {

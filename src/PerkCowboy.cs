@@ -46,7 +46,8 @@ public class PerkCowboy : Perk
     }
 
     /// <summary>
-    /// Releases target markers even if the perk goes away mid-volley.
+    /// Releases target markers even if the perk goes away mid-volley; a finished volley releases
+    /// them before the perk goes back to the pool.
     /// </summary>
     private void OnDestroy()
     {
@@ -171,18 +172,23 @@ public class PerkCowboy : Perk
         if (IsLocal)
         {
             mRigidBody.mass = mPlayerMass;
+            Game.Get.InputBlocked = false;
         }        
         mPlayer.Immune = false;
-        Game.Get.InputBlocked = false;
 
         RestoreWeapon();
         yield return new WaitForSeconds(DestroyTime);
+        ClearTargets();
         PoolManager.Get.Release(gameObject);
     }
 
     private IEnumerator PlayHitFx(Character enemy, Vector3 pos)
     {
         yield return new WaitForSeconds(HitDelay);
+        if (enemy == null)
+        {
+            yield break;
+        }
         if (IsLocal)
         {
             enemy.Hit(mPlayer, Damage, Vector3.zero, 0.0f);

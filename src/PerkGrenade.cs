@@ -21,10 +21,11 @@ public class PerkGrenade : Perk
     private Vector3 mEndPos;
     private float mHeight;
     private PlayerController mPlayer;
+    private float mSpeed;
 
     private void Update()
     {
-        mCurrentDistance += Time.deltaTime * Speed;
+        mCurrentDistance += Time.deltaTime * mSpeed;
         if (mCurrentDistance > mDistance)
         {
             Explode();
@@ -63,7 +64,7 @@ public class PerkGrenade : Perk
         // Scaling by distance keeps flight time close to 1 / Speed. For example, Speed 2 over 300
         // units moves at 600 units/s, arriving in 0.5 s. Below MinDistanceSpeed the speed stops
         // shrinking.
-        Speed *= Mathf.Max(MinDistanceSpeed, mDistance);
+        mSpeed = Speed * Mathf.Max(MinDistanceSpeed, mDistance);
         mCurrentDistance = 0.0f;
         if (!string.IsNullOrEmpty(Sfx))
         {

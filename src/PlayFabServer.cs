@@ -46,6 +46,7 @@ public class PlayFabServer : MonoBehaviour
     List<CatalogItem> mCatalog = new List<CatalogItem>();
     int mPendingLoads;
     bool mLoadingStore;
+    int mLeaderboardRequest;
 
     private void Awake()
     {
@@ -558,9 +559,11 @@ public class PlayFabServer : MonoBehaviour
 
     public void GetLeaderboard(string userId, string statistic, int start, int count, int onlyFriends)
     {
+        // Only the reply to the latest request is raised: an earlier one is for another filter.
+        int request = ++mLeaderboardRequest;
         Action<GetLeaderboardResult> done = result =>
         {
-            if (LeaderboardUpdated != null)
+            if (request == mLeaderboardRequest && LeaderboardUpdated != null)
             {
                 LeaderboardUpdated(result.Leaderboard.Select(ToEntry).ToList());
             }

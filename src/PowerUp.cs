@@ -136,7 +136,7 @@ public class PowerUp : MonoBehaviour
             mLifeTime = (float)MyPhotonView.instantiationData[3];
         }
 
-        if(PowerUpType == Type.Weapon && MyPhotonView.instantiationData.Length > 1)
+        if(PowerUpType == Type.Weapon && MyPhotonView != null && MyPhotonView.instantiationData.Length > 1)
         {
             Index = (int)MyPhotonView.instantiationData[1];
             LoadWeaponMesh();
@@ -408,6 +408,7 @@ public class PowerUp : MonoBehaviour
         if(mWeaponObject != null)
         {
             PoolManager.Get.Release(mWeaponObject);
+            mWeaponObject = null;
         }
 
         if(MyPhotonView != null)

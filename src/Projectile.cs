@@ -103,7 +103,7 @@ public class Projectile : MonoBehaviour
         // Lifetime counts both normal time and catch-up time.
         mLifeTimer += time + Time.deltaTime;
 
-        if(mLifeTimer > LifeTime)
+        if(mLifeTimer > LifeTime && !mExploded)
         {
             Explode();
         }
@@ -273,6 +273,7 @@ public class Projectile : MonoBehaviour
 
         mHitTarget = false;
         mBounces = Bounces;
+        mLastBouncePos = Vector3.positiveInfinity;
 
         mCharacters.Clear();
         mExploded = false;
@@ -330,6 +331,7 @@ public class Projectile : MonoBehaviour
         if((mLastBouncePos - transform.position).sqrMagnitude < 10.0f)
         {
             mLastBouncePos = transform.position;
+            mCurrentDistance = 0.0f;
             return;
         }
 

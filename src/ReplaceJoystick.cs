@@ -153,6 +153,9 @@ public class ReplaceJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHan
         return pos;
     }
 
+    /// <summary>
+    /// pos is in canvas units, so it is kept inside the canvas's own size.
+    /// </summary>
     private Vector2 LimitPosToBounds(Vector2 pos)
     {
         if(AnchoredOnRight)
@@ -162,9 +165,9 @@ public class ReplaceJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHan
                 pos.x = -OFFSET;
             }
 
-            if(pos.x < -Screen.height)
+            if(pos.x < -mCanvas.sizeDelta.x)
             {
-                pos.x = -Screen.height;
+                pos.x = -mCanvas.sizeDelta.x;
             }
 
             if(pos.y < OFFSET)
@@ -172,9 +175,9 @@ public class ReplaceJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHan
                 pos.y = OFFSET;
             }
 
-            if(pos.y > Screen.width - OFFSET)
+            if(pos.y > mCanvas.sizeDelta.y - OFFSET)
             {
-                pos.y = Screen.width - OFFSET;
+                pos.y = mCanvas.sizeDelta.y - OFFSET;
             }
         }
         else
@@ -184,9 +187,9 @@ public class ReplaceJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHan
                 pos.x = OFFSET;
             }
 
-            if(pos.x > Screen.height)
+            if(pos.x > mCanvas.sizeDelta.x)
             {
-                pos.x = Screen.height;
+                pos.x = mCanvas.sizeDelta.x;
             }
 
             if(pos.y < OFFSET)
@@ -194,9 +197,9 @@ public class ReplaceJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHan
                 pos.y = OFFSET;
             }
 
-            if(pos.y > Screen.width - OFFSET)
+            if(pos.y > mCanvas.sizeDelta.y - OFFSET)
             {
-                pos.y = Screen.width - OFFSET;
+                pos.y = mCanvas.sizeDelta.y - OFFSET;
             }
         }
 

@@ -123,6 +123,12 @@ public class RewardsManager : MonoBehaviour
 
             PlayerData.Get.Inventory.Chests.Remove(mFreeChest);
         }
+        else
+        {
+            // Without a ticket the chest stays shut and can be tried again.
+            mPendingChests.Remove(mFreeChest.Id);
+            MenuManager.Get.MenuBars.enabled = true;
+        }
     }
 
     void Server_Get_DataLoadedFailed()
@@ -195,7 +201,6 @@ public class RewardsManager : MonoBehaviour
                         newDuplicate = true;
 
                         int medals = GetDuplicatePrice(reward.Rarity);
-                        PlayFabServer.Get.AddCurrency("MD", medals);
                         totalMedalReward += medals;
                     }
 

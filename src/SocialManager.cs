@@ -68,7 +68,7 @@ public class SocialManager : MonoBehaviour
                Friend recentPlay = PlayerData.Get.RecentlyPlayed.Find(x => x.UserId == playerId);
                if (recentPlay != null)
                {
-                   PlayerData.Get.RecentlyPlayed.Remove(friendRequest);
+                   PlayerData.Get.RecentlyPlayed.Remove(recentPlay);
                }
                PlayFabServer.Get.AcceptFriend(PlayerData.Get.UserId, friendRequest.UserId);
            }
@@ -200,7 +200,7 @@ public class SocialManager : MonoBehaviour
                {
                    if (friend.UserId != PlayerData.Get.UserId && friend.UserId != playerId && friend.IsGrouped)
                    {
-                       message += '|' + friend.UserId + '-' + friend.FacebookId + '-' + friend.Nickname;
+                       message += '|' + friend.UserId + ':' + friend.FacebookId + ':' + friend.Nickname;
                    }
                }
                PhotonChat.Get.SendPrivateMessage(playerId, message);
@@ -370,7 +370,7 @@ public class SocialManager : MonoBehaviour
            // first is player requested => Start at 1
            for (int i = 1; i < playerIds.Length; i++)
            {
-               string[] player = playerIds[i].Split('-');
+               string[] player = playerIds[i].Split(new[] { ':' }, 3);
                if (Party.Find(x => x.UserId == player[0]) == null)
                {
    
@@ -410,6 +410,10 @@ public class SocialManager : MonoBehaviour
                    DeleteFriend(data[1]);
                    break;
                case MessageEnum.AcceptParty:
+                   if (!IsPartyMember(sender))
+                   {
+                       break;
+                   }
                    PlayerJoinParty(sender, data[1], data[2], data[3]);
                    break;
                case MessageEnum.DeclineParty:
@@ -496,10 +500,18 @@ public class SocialManager : MonoBehaviour
                    NewMatchmakingRequest(sender);
                    break;
                case MessageEnum.AcceptMatchmaking:
+                   if (!IsPartyMember(sender))
+                   {
+                       break;
+                   }
                    Friend p = Party.Find(x => x.UserId == sender);
                    p.IsReady = true;
                    break;
                case MessageEnum.DeclineMatchmaking:
+                   if (!IsPartyMember(sender))
+                   {
+                       break;
+                   }
                    NotificationManager.Get.CloseCurrentNotif(RequestEnum.MatchmakingWaiting);
                    Friend decline = Party.Find(x => x.UserId == sender);
                    NotificationManager.Get.AddNotif(RequestEnum.MatchmakingCanceled, decline.UserId, decline.FacebookId, decline.ImageURL, decline.Nickname);
@@ -626,7 +638,7 @@ public class SocialManager : MonoBehaviour
            { // Accept Friend => There was a request friend from him before
                message = MessageEnum.AcceptFriend + "|" + message;
                PhotonChat.Get.SendPrivateMessage(friend.UserId, message);
-               PlayerData.Get.RequestFriends.Remove(friend);
+               PlayerData.Get.RequestFriends.RemoveAll(x => x.UserId == friend.UserId);
                friend.State = FriendState.Offline;
                PlayerData.Get.Friends.Add(friend);
                if (PlayerData.Get.RequestFriends == null || PlayerData.Get.RequestFriends.Count == 0)

@@ -40,9 +40,9 @@ public class UIConsole : MonoBehaviour
 
     private void HandlelogMessageReceived(string condition, string stackTrace, LogType type)
     {
-        // LogType order is Error, Assert, Warning, Log, Exception. With LogLevel Warning, Log and
-        // Exception messages are dropped.
-        if (type > LogLevel)
+        // LogType order is Error, Assert, Warning, Log, Exception. With LogLevel Warning, Log
+        // messages are dropped; exceptions are always shown.
+        if (type > LogLevel && type != LogType.Exception)
             return;
 
         string color = "black";

@@ -26,6 +26,7 @@ public class UICounter : MonoBehaviour
     private int mCurrencies;
     private int mBeginPickingCurrencies;
     private bool mUpdatingCurrencies;
+    private Coroutine mUpdateTotal;
 
     /// <summary>
     /// Takes the current value as both the displayed total and the FX baseline. Subscriptions are
@@ -63,6 +64,13 @@ public class UICounter : MonoBehaviour
                 PlayerData.Get.MedalsUpdated -= UpdatePlayerCurrencies;
                 break;
         }
+
+        // A count cut short stops the sounds that its end would have stopped.
+        if (mUpdatingCurrencies && PlaySound)
+        {
+            Sound.Get.StopAllOfSound(SoundNames.UI_PLAYERLEVELPROGRESS);
+            Sound.Get.StopAllOfSound(SoundNames.UI_PLAYERLEVELPROGRESSLOOP);
+        }
     }
 
     public void UpdatePlayerCurrencies(int amount, bool directSet)
@@ -71,7 +79,7 @@ public class UICounter : MonoBehaviour
         {
             // An animation in progress is replaced. The new one starts from mCurrencies, the value
             // currently shown, so the text does not jump back.
-            StopCoroutine("UpdateTotal");
+            StopCoroutine(mUpdateTotal);
         }
 
         switch (CurrentCurrencyType)
@@ -91,7 +99,7 @@ public class UICounter : MonoBehaviour
                     }
                 }
 
-                StartCoroutine(UpdateTotal(mCurrencies, (int)PlayerData.Get.Currencies.Gems, directSet));
+                mUpdateTotal = StartCoroutine(UpdateTotal(mCurrencies, (int)PlayerData.Get.Currencies.Gems, directSet));
                 break;
             case CurrencyType.Medals:
                 if (!directSet)
@@ -106,7 +114,7 @@ public class UICounter : MonoBehaviour
                     }
                 }
 
-                StartCoroutine(UpdateTotal(mCurrencies, PlayerData.Get.Currencies.Medals, directSet));
+                mUpdateTotal = StartCoroutine(UpdateTotal(mCurrencies, PlayerData.Get.Currencies.Medals, directSet));
                 break;
         }
     }

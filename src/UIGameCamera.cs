@@ -195,8 +195,8 @@ public class UIGameCamera : MonoBehaviour
     public void OnClickDisconnect()
     {
         Reconnect.SetActive(false);
-        // Match parameters are logged before LeaveGame runs.
-        AnalyticsEvents.Get.LogMatchLeftEvent(Game.Get.MyPlayer.GetMatchParameters(), (int)PlayerData.Get.Currencies.TemporaryMedals);
+        // Match parameters are logged before LeaveGame runs, when there is still a local player.
+        if (Game.Get.MyPlayer != null) AnalyticsEvents.Get.LogMatchLeftEvent(Game.Get.MyPlayer.GetMatchParameters(), (int)PlayerData.Get.Currencies.TemporaryMedals);
         Game.Get.LeaveGame();
         Game.Get.Paused = false;
         MenuManager.Get.MenuBars.enabled = true;

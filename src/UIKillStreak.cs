@@ -15,6 +15,11 @@ public class UIKillStreak : MonoBehaviour
 	{
 		LobbyRoom.Get.PlayerJoined += new LobbyRoom.PlayerEventHandler (LobbyRoom_PlayerJoined);
 		LobbyRoom.Get.PlayerLeft += new LobbyRoom.PlayerEventHandler (LobbyRoom_PlayerLeft);
+		// A local player already in the room gets the kill handler back.
+		if (LobbyRoom.Get.MyPlayer != null)
+		{
+			LobbyRoom_PlayerJoined(LobbyRoom.Get.MyPlayer);
+		}
 	}
 
 	void OnDisable()
@@ -23,11 +28,16 @@ public class UIKillStreak : MonoBehaviour
 		// target and the method.
 		LobbyRoom.Get.PlayerJoined -= new LobbyRoom.PlayerEventHandler (LobbyRoom_PlayerJoined);
 		LobbyRoom.Get.PlayerLeft -= new LobbyRoom.PlayerEventHandler (LobbyRoom_PlayerLeft);
+		if (LobbyRoom.Get.MyPlayer != null)
+		{
+			LobbyRoom_PlayerLeft(LobbyRoom.Get.MyPlayer);
+		}
 	}
 	void LobbyRoom_PlayerJoined (LobbyPlayer player)
 	{
 		if (player == LobbyRoom.Get.MyPlayer)
 		{
+			LobbyRoom.Get.MyPlayer.PlayerKilled -= new LobbyPlayer.scoreEventHandler (MyPlayer_PlayerKilled);
 			LobbyRoom.Get.MyPlayer.PlayerKilled += new LobbyPlayer.scoreEventHandler (MyPlayer_PlayerKilled);
 		}
 	}

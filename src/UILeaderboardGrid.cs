@@ -15,6 +15,7 @@ public class UILeaderboardGrid : MonoBehaviour
     {
         // Requests up to 100 rows starting at 0. The last argument is 1 for friends only and 0 for
         // everyone.
+        PlayFabServer.Get.LeaderboardUpdated -= OnDataReceived;
         PlayFabServer.Get.LeaderboardUpdated += OnDataReceived;
         PlayFabServer.Get.GetLeaderboard(PlayerData.Get.UserId, LeaderboardManager.Get.CurrentStat, 0, 100, onlyFriend ? 1 : 0);
 
@@ -36,6 +37,7 @@ public class UILeaderboardGrid : MonoBehaviour
     private void OnDataReceived(List<UILeaderboardSlot.PlayerLeaderboardEntry> datas)
     {
         Clear();
+        PlayFabServer.Get.LeaderboardUpdated -= OnDataReceived;
 
         // Results that arrive after leaving the leaderboard menu are dropped without building
         // rows.
@@ -51,7 +53,6 @@ public class UILeaderboardGrid : MonoBehaviour
 
 
 
-        PlayFabServer.Get.LeaderboardUpdated -= OnDataReceived;
 
         int currentNumberChild = Grid.childCount;
 

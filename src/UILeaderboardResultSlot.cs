@@ -31,6 +31,12 @@ public class UILeaderboardResultSlot : MonoBehaviour
         RequestProfilePicture();
         Level.text = splitedData[2];
 
+        // The icons are reset first, as the arrows are below, so an earlier Init does not leave one
+        // showing.
+        foreach (GameObject icon in IconRank)
+        {
+            icon.SetActive(false);
+        }
         if (rank <= 3)
         {
             Rank.gameObject.SetActive(false);
@@ -38,6 +44,7 @@ public class UILeaderboardResultSlot : MonoBehaviour
         }
         else
         {
+            Rank.gameObject.SetActive(true);
             Rank.text = rank.ToString();
         }
 

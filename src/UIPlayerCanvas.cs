@@ -39,8 +39,8 @@ public class UIPlayerCanvas : MonoBehaviour
             // For example, 0.5 s into a 2 s reload gives 0.25.
             float progress = (Time.timeSinceLevelLoad - mStartReloadTime) / mReloadDuration;
             // The bar hides when the weapon stops reloading or when the time runs out, whichever
-            // comes first.
-            if (!Game.Get.MyPlayer.Weapon.Reloading || progress>= 1.0f)
+            // comes first, or when the player or its weapon is gone.
+            if (Game.Get.MyPlayer == null || Game.Get.MyPlayer.Weapon == null || !Game.Get.MyPlayer.Weapon.Reloading || progress>= 1.0f)
             {
                 mReloading = false;
                 ReloadBar.SetActive(false);

@@ -162,7 +162,10 @@ public class UIResults : Menu
             StartCoroutine(UpdateUIResults(player));
 
             // The pad handlers stay subscribed until a press lands while Ready. The first press
-            // only skips the animation.
+            // only skips the animation. Those of an earlier death left another way are taken off
+            // first, so one press acts once.
+            PadInputUnity.Get.ButtonBotPressed -= OnPadClickRespawn;
+            PadInputUnity.Get.ButtonRightPressed -= OnPadClickMenu;
             PadInputUnity.Get.ButtonBotPressed += OnPadClickRespawn;
             PadInputUnity.Get.ButtonRightPressed += OnPadClickMenu;
         }
@@ -236,7 +239,7 @@ public class UIResults : Menu
         {
             if(Ready)
             {
-                GoToMenu();
+                Login.Get.GoogleConnect();
             }
         }
     }
@@ -254,7 +257,7 @@ public class UIResults : Menu
         {
             if(Ready)
             {
-                GoToMenu();
+                Login.Get.FacebookConnect();
             }
         }
     }

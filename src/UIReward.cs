@@ -70,7 +70,7 @@ public class UIReward : MonoBehaviour
 
                 mDuplicate = false;
             }
-            else if (!mNew && mReward.Type == RewardType.Weapon)
+            else if (!mNew && !Duplicate.activeSelf && mReward.Type == RewardType.Weapon)
             {
                 StartCoroutine(FillProgressBar(mFrom, mTo, mMax));
             }

@@ -59,8 +59,8 @@ public class Ultimate : MonoBehaviour
 
             enabled = true;
 
-            UpdateCooldown();
             PerkCoolDown = mPerk.Cooldown;
+            UpdateCooldown();
         }
         else
         {

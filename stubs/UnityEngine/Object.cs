@@ -189,9 +189,6 @@ namespace UnityEngine
         [NonSerialized] internal bool mAwoken, mStarted, mOnEnabled;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        /// <summary>As in Unity, this stops only the coroutines started by name, and the game starts
-        /// none by name.</summary>
-        public void StopCoroutine(string method) { }
         public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine); }
         public void Invoke(string method, float time) { Engine.Invoke(this, method, time, -1); }
         public void CancelInvoke(string method) { Engine.CancelInvoke(this, method); }
