@@ -40,6 +40,8 @@ public class IASpawner : MonoBehaviour
 			sSpawnersTransform = this.transform.parent;
 		}
 		mStartTime = Time.timeSinceLevelLoad;
+		// The level's clock starts again at its load, and so does the time of the last spawn.
+		sLastSpawnTime = 0;
 	}
 
 	private void Update()

@@ -44,6 +44,8 @@ public class ObjectSpawner : MonoBehaviour
 		
 		// Backdated by Cooldown so the first spawn waits only for Delay.
 		mTimeWithObject = Time.timeSinceLevelLoad - Cooldown;
+		// The level's clock starts again at its load, and so does the time of the last spawn.
+		sLastSpawnTime = 0;
 		
 		PowerUp powerUp = Objects[0].GetComponent<PowerUp>();
 		if (powerUp != null) {

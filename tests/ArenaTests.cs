@@ -31,6 +31,43 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
+    public void OnlyTheLargestGroupOfCirclesIsKeptAndAPointByADroppedOneHasNoPath()
+    {
+        // A triangle of three circles, then a row of four apart from it: the row is kept.
+        var go = new GameObject("Pathfind");
+        go.SetActive(false);
+        Pathfind pathfind = go.AddComponent<Pathfind>();
+        pathfind.MapRadius = 1000;
+        pathfind.Nodes = new List<Node>();
+        foreach (var p in new[] { (0, 0), (50, 0), (25, 43), (300, 0), (350, 0), (400, 0), (450, 0) })
+            pathfind.Nodes.Add(new Node(new Vector2(p.Item1, p.Item2), 30));
+        go.SetActive(true);
+
+        Assert.Equal(5, Pathfind.Get.FindPath(new Vector3(300, 0, 0), new Vector3(450, 0, 0)).Count);
+        Assert.Empty(Pathfind.Get.FindPath(new Vector3(0, 0, 0), new Vector3(50, 0, 0)));
+    }
+
+    [Fact]
+    public void SpawnersOfALevelLoadedAnewSendTheirSquadsAfterTheirDelay()
+    {
+        PlayerController player = StartMatch();
+        player.Immune = true;
+        // Squads until late in the level: each one is killed, and the next comes after the cooldown.
+        while (Time.timeSinceLevelLoad < 45)
+        {
+            foreach (IAController enemy in Spawner(0).SpawnTransorm.GetComponentsInChildren<IAController>()) enemy.Kill(string.Empty);
+            Play("wait 1");
+        }
+
+        Restart();
+        Engine.Run(1);
+        Play("click Play\nwait 2");
+        Game.Get.MyPlayer.Immune = true;
+        Play("wait 12");
+        Assert.True(Spawner(0).SpawnTransorm.childCount > 0);
+    }
+
+    [Fact]
     public void SpawnerSendsASquadAfterItsDelayAndTheNextOnceItsCooldownHasPassed()
     {
         PlayerController player = StartMatch();
@@ -129,5 +166,62 @@ public class ArenaTests : GameTest
         Play("wait 2");
         Assert.False(Ultimate.Get.IsReady);
         Assert.True(enemy == null || enemy.HP < hp);
+    }
+
+    static Perk UsePerk(string skin, PlayerController user, bool local, Vector3 end)
+    {
+        // As PlayerController.UsePerk does, with the skin's perk and the side of the client.
+        GameObject go = PoolManager.Get.GetObject(Prefabs.Skins.First(s => s.Name == skin).Perk.Prefab, user.transform.position, user.transform.rotation, string.Empty);
+        Perk perk = go.GetComponent<Perk>();
+        perk.IsLocal = local;
+        perk.Init(user, user.WeaponAnchor.position, end);
+        return perk;
+    }
+
+    [Fact]
+    public void AVolleyPlayedForAnotherClientLeavesTheLocalInputAloneAndTakesItsMarksAway()
+    {
+        PlayerController player = StartMatch();
+        player.Immune = true;
+        Play("wait 4");
+        PlayerController bot = LobbyRoom.Get.Players.First(p => p.IsIA).Player;
+        bot.Sleep(60);
+        bot.Immune = true;
+        IAController enemy = PhotonNetwork.InstantiateSceneObject("Kamikaze", bot.transform.position + new Vector3(40, 0, 0), Quaternion.identity, 0, new object[] { 0, 0 }).GetComponent<IAController>();
+        enemy.Immune = true;
+        Play("wait 0.1");
+
+        Game.Get.InputBlocked = true;
+        Perk volley = UsePerk("Cowboy", bot, false, bot.transform.position);
+        Play("wait 0.5");
+        System.Func<int> marks = () => enemy.Billboard.Cast<Transform>().Count(t => t.name == "CowboyTarget");
+        Assert.Equal(1, marks());
+        Play("wait 4");
+        Assert.False(volley.gameObject.activeSelf);
+        Assert.True(Game.Get.InputBlocked);
+        Assert.Equal(0, marks());
+    }
+
+    [Fact]
+    public void AGrenadeAndASquadTakenAgainFromThePoolFlyAndStandAsTheFirstTime()
+    {
+        PlayerController player = StartMatch();
+        player.Immune = true;
+        for (int use = 0; use < 2; use++)
+        {
+            Perk grenade = UsePerk("MIB", player, true, player.transform.position + new Vector3(100, 0, 0));
+            Play("wait 0.2");
+            Assert.True(grenade.gameObject.activeSelf);
+            Play("wait 0.5");
+            Assert.False(grenade.gameObject.activeSelf);
+
+            UsePerk("MRT", player, true, player.transform.position + 100 * player.transform.forward);
+            Play("wait 0.5");
+            float[] sides = Object.FindObjectsOfType<MRTIA>().Where(u => u.gameObject.activeInHierarchy)
+                .Select(u => Vector3.Dot(u.transform.position - player.transform.position, player.transform.right)).ToArray();
+            Assert.Equal(2, sides.Length);
+            Assert.True(sides.Min() < -10 && sides.Max() > 10);
+            Play("wait 4");
+        }
     }
 }

@@ -20,9 +20,6 @@ public abstract class GameTest : IDisposable
 
     static void Reset()
     {
-        // A fresh start of the program: the game's clocks of spawns start again with the time.
-        foreach (Type spawner in new[] { typeof(IASpawner), typeof(ObjectSpawner) })
-            spawner.GetField("sLastSpawnTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0f);
         Engine.Reset();
         PhotonNetwork.Reset();
         ChatClient.DisconnectAll();
