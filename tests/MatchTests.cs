@@ -203,6 +203,32 @@ public class MatchTests : GameTest
     }
 
     [Fact]
+    public void AShellPastItsRangeAsItsTimeEndsExplodesOnceAndAPickupExpiredForAnotherClientLetsItsWeaponGo()
+    {
+        PlayerController player = StartMatch();
+        player.Immune = true;
+        GameObject shellPrefab = Prefabs.Weapons.First(w => w.name == "Rocket").GetComponent<Weapon>().Projectile;
+        GameObject shell = PoolManager.Get.GetObject(shellPrefab, new Vector3(0, 300, 0), Quaternion.identity, string.Empty);
+        Projectile projectile = shell.GetComponent<Projectile>();
+        projectile.Owner = player;
+        projectile.Weapon = player.Weapon;
+        projectile.Speed = 100000;
+        projectile.LifeTime = 0;
+        projectile.Init(Vector3.forward);
+        Engine.Step();
+        Assert.False(shell.activeSelf);
+        Assert.Single(Object.FindObjectsOfType<Bomb>(), b => b.gameObject.activeInHierarchy);
+
+        // The pickup of another client expires here and the next one takes the same weapon from the pool.
+        GameObject expired = PhotonNetwork.InstantiateSceneObject("WeaponPickup", new Vector3(200, 0, 200), Quaternion.identity, 0, new object[] { -1, 0, Vector3.zero, 0.1f });
+        expired.GetComponent<PhotonView>().ownerId = PhotonNetwork.player.ID + 1;
+        Play("wait 0.3");
+        GameObject next = PhotonNetwork.InstantiateSceneObject("WeaponPickup", new Vector3(-200, 0, 200), Quaternion.identity, 0, new object[] { -1, 0, Vector3.zero, 30f });
+        Play("wait 0.2");
+        Assert.NotNull(next.GetComponentInChildren<Weapon>());
+    }
+
+    [Fact]
     public void WeaponFiresOnceAFirePeriodAndReloadsWhenEmpty()
     {
         PlayerController player = StartMatch();
