@@ -27,6 +27,11 @@ public class MatchmakingTests : GameTest
         Assert.Contains(SpawnManager.Get.PlayerSpawnPositions.Cast<Transform>(), t => (t.position - player.transform.position).magnitude < 1);
         Assert.Equal(Game.GameState.Playing, Game.Get.State);
 
+        // A match marked started stays closed when a player leaves it.
+        Matchmaking.Get.CloseRoom();
+        Matchmaking.Get.OnPhotonPlayerDisconnected(null);
+        Assert.False(PhotonNetwork.room.IsOpen);
+
         MenuManager.Get.LeaveRoom();
         Engine.Run(0.5f);
         Assert.False(PhotonNetwork.connected);
@@ -67,6 +72,7 @@ public class MatchmakingTests : GameTest
             Room room = PhotonNetwork.room;
             Assert.Equal(tier, room.CustomProperties["mmr"]);
             Assert.Equal(DorvovioSceneManager.Get.SceneIndex, room.CustomProperties["map"]);
+            Assert.Equal(MenuManager.Get.ModeDropdown.value, room.CustomProperties["mode"]);
             Assert.Equal(false, room.CustomProperties["highping"]);
             Assert.Equal((byte)8, room.MaxPlayers);
             Assert.True(room.IsOpen);
@@ -89,5 +95,20 @@ public class MatchmakingTests : GameTest
         Assert.True(pickup == null);
         Assert.NotNull(Game.Get.MyPlayer);
         Assert.Equal(PlayerController.PlayerState.Alive, Game.Get.MyPlayer.State);
+    }
+
+    [Fact]
+    public void AfterTheConnectionIsLostDisconnectBringsTheMenuBack()
+    {
+        TutorialDone();
+        Start();
+        Engine.Run(1);
+        Play("click Play\nwait 2");
+        PhotonNetwork.LeaveRoom();
+        PhotonNetwork.Disconnect();
+        Play("wait 0.5");
+        Assert.True(Game.Get.MyPlayer == null);
+        Play("click Disconnect\nwait 1");
+        Assert.Equal(MenuManager.MenuType.Main, MenuManager.Get.CurrentMenu);
     }
 }

@@ -335,6 +335,16 @@ public class MenuTests : GameTest
         Assert.StartsWith("PartyInvitation|", inbox.Messages.Last());
         Assert.Equal(new[] { me, bob }, SocialManager.Get.Party.Select(f => f.UserId));
         Assert.True(SocialManager.Get.Leader);
+
+        // Carol is no party member: her word that she joins changes nothing and is not answered.
+        var carolInbox = new Inbox();
+        carolChat = new ChatClient(carolInbox);
+        carolChat.Connect("chat", "1.0", new AuthenticationValues(carol));
+        carolChat.SendPrivateMessage(me, "AcceptParty|0|http://pic|Carol#2222");
+        Play("wait 0.5");
+        carolChat.Service();
+        Assert.Equal(new[] { me, bob }, SocialManager.Get.Party.Select(f => f.UserId));
+        Assert.Empty(carolInbox.Messages);
     }
 
     class Inbox : IChatClientListener
