@@ -19,6 +19,11 @@ public class ConsoleTests : GameTest
         Assert.Equal("<color=black>line 9</color>", lines.First());
         Assert.Equal("<color=black>line 40</color>", lines.Last());
 
+        // Exceptions show whatever the level of the logs shown.
+        Debug.LogException(new System.InvalidOperationException("boom"));
+        Engine.Step();
+        Assert.Contains("boom", console.PermanentConsole.text);
+
         Commands.Run("key Backspace");
         Assert.Equal("", console.PermanentConsole.text);
 

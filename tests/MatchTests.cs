@@ -1,3 +1,4 @@
+using Facebook.Unity;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -96,6 +97,65 @@ public class MatchTests : GameTest
         player.Hit(null, 1000, Vector3.zero);
         Play("wait 5");
         Assert.Equal(MenuManager.MenuType.Results, MenuManager.Get.CurrentMenu);
+    }
+
+    static void DieIntoTheCountedResults(PlayerController player)
+    {
+        for (int i = 0; i < 40 && MenuManager.Get.CurrentMenu != MenuManager.MenuType.Results; i++)
+        {
+            if (player != null && player.State == PlayerController.PlayerState.Alive) player.Hit(null, 1000, Vector3.zero);
+            Play("wait 0.5");
+        }
+        // The screen swipes in, then counts.
+        Play("wait 1");
+        for (int i = 0; i < 40 && !Find<UIResults>().Ready; i++) Play("wait 0.5");
+        Assert.True(Find<UIResults>().Ready);
+    }
+
+    [Fact]
+    public void ThePlayerGoneMidReloadHidesItsBarAndTheCountedResultsSignInWithFacebookOrGoogle()
+    {
+        PlayerController player = StartMatch();
+        Play("wait 4");
+        Weapon weapon = player.Weapon;
+        while (weapon.Ammo > 0) weapon.FireRPC(weapon.BulletAnchor.transform.position, Vector3.forward, PhotonNetwork.ServerTimestamp);
+        Play("wait 0.1");
+        GameObject bar = Find<UIPlayerCanvas>().ReloadBar;
+        Assert.True(bar.activeSelf);
+        DieIntoTheCountedResults(player);
+        Assert.False(bar.activeSelf);
+
+        Play("click Facebook\nwait 1");
+        Assert.False(PlayerData.Get.IsGuest);
+        Assert.Equal(FB.UserId, PlayerData.Get.CustomId);
+
+        Play("click Play\nwait 2");
+        DieIntoTheCountedResults(Game.Get.MyPlayer);
+        System.Environment.SetEnvironmentVariable("GOOGLE_USER_ID", "g-42");
+        System.Environment.SetEnvironmentVariable("GOOGLE_EMAIL", "bob@example.com");
+        try
+        {
+            Play("click Google\nwait 1");
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("GOOGLE_USER_ID", null);
+            System.Environment.SetEnvironmentVariable("GOOGLE_EMAIL", null);
+        }
+        Assert.StartsWith("bob#", PlayerData.Get.Name);
+    }
+
+    [Fact]
+    public void OnePadPressActsOnceOnResultsThatEarlierDeathsLeftByTouch()
+    {
+        PlayerController player = StartMatch();
+        Play("wait 4");
+        DieIntoTheCountedResults(player);
+        Play("click Respawn\nwait 2");
+        DieIntoTheCountedResults(Game.Get.MyPlayer);
+        // One respawn plays the start sound twice: the results' own and the matchmaking's.
+        Play("key JoystickButton0");
+        Assert.Equal(2, Object.FindObjectsOfType<AudioSource>().Count(a => a.clip.name == SoundNames.UI_STARTGAME));
     }
 
     [Fact]
