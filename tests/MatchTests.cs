@@ -289,6 +289,17 @@ public class MatchTests : GameTest
     }
 
     [Fact]
+    public void TheMoveJoystickGoesUnderAPressWithinTheCanvasAndNotPastIt()
+    {
+        StartMatch();
+        ReplaceJoystick move = Object.FindObjectsOfType<ReplaceJoystick>().First(j => !j.AnchoredOnRight);
+        move.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(1500, 1075) });
+        // The canvas is 1920 by 1080, as the screen: the joystick's rim is under the press.
+        Assert.True(move.Joystick.anchoredPosition.x > 1350);
+        Assert.True(move.Joystick.anchoredPosition.y < 1080 - 62);
+    }
+
+    [Fact]
     public void WeaponFiresOnceAFirePeriodAndReloadsWhenEmpty()
     {
         PlayerController player = StartMatch();

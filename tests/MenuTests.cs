@@ -290,6 +290,14 @@ public class MenuTests : GameTest
         Assert.Equal(new[] { PlayerData.Get.Name.Split('#')[0], "Zed" }, rows.Select(r => r.PlayerName.text));
         Assert.Equal(new[] { "5", "3" }, rows.Select(r => r.PlayerStatValue.text));
         Assert.Equal("#1", Find<LeaderboardManager>().Rank.text);
+
+        // Friends only, then the world again before the first answer: the world's rows show.
+        LeaderboardManager boards = Find<LeaderboardManager>();
+        boards.Friend.isOn = true;
+        boards.World.isOn = true;
+        Play("wait 0.5");
+        rows = Find<UILeaderboardGrid>().Grid.GetComponentsInChildren<UILeaderboardSlot>();
+        Assert.Equal(new[] { "5", "3" }, rows.Select(r => r.PlayerStatValue.text));
     }
 
     [Fact]
