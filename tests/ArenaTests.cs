@@ -7,18 +7,22 @@ public class ArenaTests : GameTest
 {
     static IASpawner Spawner(int index) { return Object.FindObjectsOfType<IASpawner>().First(s => s.name == "Spawner" + index); }
 
+    /// <summary>The pathfinding of circles of radius 30 at these centres, as an arena's holds it.</summary>
+    static void Circles(uint mapRadius, params (int, int)[] centres)
+    {
+        var go = new GameObject("Pathfind");
+        go.SetActive(false);
+        Pathfind pathfind = go.AddComponent<Pathfind>();
+        pathfind.MapRadius = mapRadius;
+        pathfind.Nodes = centres.Select(p => new Node(new Vector2(p.Item1, p.Item2), 30)).ToList();
+        go.SetActive(true);
+    }
+
     [Fact]
     public void PathGoesRoundTheGapOfTheCirclesAndThereIsNoneToAPointOutside()
     {
         // A U of circles: the way from one arm to the other goes over the top.
-        var go = new GameObject("Pathfind");
-        go.SetActive(false);
-        Pathfind pathfind = go.AddComponent<Pathfind>();
-        pathfind.MapRadius = 200;
-        pathfind.Nodes = new List<Node>();
-        foreach (var p in new[] { (0, 0), (0, 50), (0, 100), (50, 100), (100, 100), (100, 50), (100, 0) })
-            pathfind.Nodes.Add(new Node(new Vector2(p.Item1, p.Item2), 30));
-        go.SetActive(true);
+        Circles(200, (0, 0), (0, 50), (0, 100), (50, 100), (100, 100), (100, 50), (100, 0));
 
         List<Vector3> path = Pathfind.Get.FindPath(new Vector3(0, 0, 0), new Vector3(100, 0, 0));
         Assert.Equal(8, path.Count);
@@ -34,14 +38,7 @@ public class ArenaTests : GameTest
     public void OnlyTheLargestGroupOfCirclesIsKeptAndAPointByADroppedOneHasNoPath()
     {
         // A triangle of three circles, then a row of four apart from it: the row is kept.
-        var go = new GameObject("Pathfind");
-        go.SetActive(false);
-        Pathfind pathfind = go.AddComponent<Pathfind>();
-        pathfind.MapRadius = 1000;
-        pathfind.Nodes = new List<Node>();
-        foreach (var p in new[] { (0, 0), (50, 0), (25, 43), (300, 0), (350, 0), (400, 0), (450, 0) })
-            pathfind.Nodes.Add(new Node(new Vector2(p.Item1, p.Item2), 30));
-        go.SetActive(true);
+        Circles(1000, (0, 0), (50, 0), (25, 43), (300, 0), (350, 0), (400, 0), (450, 0));
 
         Assert.Equal(5, Pathfind.Get.FindPath(new Vector3(300, 0, 0), new Vector3(450, 0, 0)).Count);
         Assert.Empty(Pathfind.Get.FindPath(new Vector3(0, 0, 0), new Vector3(50, 0, 0)));

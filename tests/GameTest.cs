@@ -48,6 +48,22 @@ public abstract class GameTest : IDisposable
         foreach (string line in commands.Split('\n')) Commands.Run(line);
     }
 
+    /// <summary>Runs the commands while the page's Google sign-in has a user, bob@example.com.</summary>
+    protected static void PlayAsGoogleUser(string commands)
+    {
+        Environment.SetEnvironmentVariable("GOOGLE_USER_ID", "g-42");
+        Environment.SetEnvironmentVariable("GOOGLE_EMAIL", "bob@example.com");
+        try
+        {
+            Play(commands);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GOOGLE_USER_ID", null);
+            Environment.SetEnvironmentVariable("GOOGLE_EMAIL", null);
+        }
+    }
+
     /// <summary>A player who has done the tutorial, as the cookie of an earlier start records it.</summary>
     protected static void TutorialDone()
     {

@@ -131,17 +131,7 @@ public class MatchTests : GameTest
 
         Play("click Play\nwait 2");
         DieIntoTheCountedResults(Game.Get.MyPlayer);
-        System.Environment.SetEnvironmentVariable("GOOGLE_USER_ID", "g-42");
-        System.Environment.SetEnvironmentVariable("GOOGLE_EMAIL", "bob@example.com");
-        try
-        {
-            Play("click Google\nwait 1");
-        }
-        finally
-        {
-            System.Environment.SetEnvironmentVariable("GOOGLE_USER_ID", null);
-            System.Environment.SetEnvironmentVariable("GOOGLE_EMAIL", null);
-        }
+        PlayAsGoogleUser("click Google\nwait 1");
         Assert.StartsWith("bob#", PlayerData.Get.Name);
     }
 

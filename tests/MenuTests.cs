@@ -46,17 +46,7 @@ public class MenuTests : GameTest
         Play("click Google\nwait 1");
         Assert.Equal(facebook, PlayerData.Get.UserId);
         Assert.False(MenuManager.Get.WaitingCanvas.activeSelf);
-        System.Environment.SetEnvironmentVariable("GOOGLE_USER_ID", "g-42");
-        System.Environment.SetEnvironmentVariable("GOOGLE_EMAIL", "bob@example.com");
-        try
-        {
-            Play("click Google\nwait 1");
-        }
-        finally
-        {
-            System.Environment.SetEnvironmentVariable("GOOGLE_USER_ID", null);
-            System.Environment.SetEnvironmentVariable("GOOGLE_EMAIL", null);
-        }
+        PlayAsGoogleUser("click Google\nwait 1");
         Assert.NotEqual(facebook, PlayerData.Get.UserId);
         Assert.StartsWith("bob#", PlayerData.Get.Name);
         Assert.False(PlayerData.Get.IsGuest);
