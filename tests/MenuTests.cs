@@ -106,6 +106,26 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void ACountOvertakenByTheNextGoesOnWithItsSoundAndAHiddenCounterStopsIt()
+    {
+        Start();
+        Engine.Run(1);
+        UICounter counter = Object.FindObjectsOfType<UICounter>().First(c => c.CurrentCurrencyType == UICounter.CurrencyType.Gems);
+        counter.PlaySound = true;
+        System.Func<int> loops = () => Object.FindObjectsOfType<AudioSource>().Count(a => a.clip != null && a.clip.name == SoundNames.UI_PLAYERLEVELPROGRESSLOOP && a.isPlaying);
+        PlayFabServer.Get.AddCurrency("HD", 100);
+        Play("wait 0.3");
+        PlayFabServer.Get.AddCurrency("HD", 100);
+        // Past the end of the first count, the second still counts, with its sound.
+        Play("wait 0.35");
+        Assert.NotEqual(Gems.ToString(), counter.Currency.text);
+        Assert.True(loops() > 0);
+
+        counter.gameObject.SetActive(false);
+        Assert.Equal(0, loops());
+    }
+
+    [Fact]
     public void TheBigBundleIsRefusedWithoutItsGemsAndWithThemGivesWhatItShows()
     {
         StartLoggedIn();
