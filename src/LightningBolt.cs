@@ -93,25 +93,25 @@ public class LightningBolt
 
 		distances.Sort();
 
-		float num3 = 0.0125f;
+		float jaggedness = 0.0125f;
 		Vector3 position = source;
-		float num5 = 0f;
+		float prevDisplacement = 0f;
 
 		for (int i = 1; i < distances.Count; i++)
 		{
-			float num7 = distances[i];
-			float num8 = goalDistance * num3 * (num7 - distances[i - 1]);
+			float fraction = distances[i];
+			float scale = goalDistance * jaggedness * (fraction - distances[i - 1]);
 			// Past 95% of the way the sideways offset tapers linearly to 0; at 0.975 it is halved.
-			float num9 = (num7 > 0.95f) ? (20f * (1f - num7)) : 1f;
-			float num10 = UnityEngine.Random.Range(-80f, Sway);
-			// Pulls the new offset toward the previous one. Short gaps give a small num8, so the
+			float envelope = (fraction > 0.95f) ? (20f * (1f - fraction)) : 1f;
+			float displacement = UnityEngine.Random.Range(-Sway, Sway);
+			// Pulls the new offset toward the previous one. Short gaps give a small scale, so the
 			// offset stays close to the last one.
-			num10 -= (num10 - num5) * (1f - num8);
-			num10 *= num9;
-			Vector3 point = source + (num7 * diff) + (num10 * c);
+			displacement -= (displacement - prevDisplacement) * (1f - scale);
+			displacement *= envelope;
+			Vector3 point = source + (fraction * diff) + (displacement * c);
 			list.Add(new Line(position, point));
 			position = point;
-			num5 = num10;
+			prevDisplacement = displacement;
 		}
 		
 		// The last segment always ends exactly at dest.
