@@ -16,8 +16,8 @@ public class Game : MonoBehaviour
         GameOver,
     }
 
-    private static Game mInstance;
-    public static Game Get => mInstance;
+    private static Game sInstance;
+    public static Game Get => sInstance;
     /// <summary>
     /// Caps the bots Update adds. In team mode it stops once the smaller team reaches MAX_IA / 2 (3
     /// with the default 6). Otherwise it stops at MAX_IA lobby players.
@@ -90,7 +90,7 @@ public class Game : MonoBehaviour
 
     void Awake()
     {
-        mInstance = this;
+        sInstance = this;
         // Input starts blocked and stays blocked until BlockInput(false) runs or the tutorial
         // ends.
         InputBlocked = true;

@@ -11,7 +11,7 @@ public class ObjectSpawner : MonoBehaviour
 	/// Shared by all spawners and set by each Awake. GetSpawner resolves the sibling index sent
 	/// with each spawn against it.
 	/// </summary>
-	private static Transform mSpawnersTransform;
+	private static Transform sSpawnersTransform;
 	
 	public float Delay = 60;
 	public float Cooldown = 15;
@@ -64,7 +64,7 @@ public class ObjectSpawner : MonoBehaviour
 			}
 		}
 		
-		mSpawnersTransform = transform.parent;
+		sSpawnersTransform = transform.parent;
 		mStartTime = Time.timeSinceLevelLoad;
 	}
 
@@ -124,8 +124,8 @@ public class ObjectSpawner : MonoBehaviour
 	
 	public static ObjectSpawner GetSpawner(int spawnerIndex)
 	{
-		if (mSpawnersTransform != null) {
-			return mSpawnersTransform.GetChild(spawnerIndex).GetComponent<ObjectSpawner>();
+		if (sSpawnersTransform != null) {
+			return sSpawnersTransform.GetChild(spawnerIndex).GetComponent<ObjectSpawner>();
 		}
 		return null;
 	}

@@ -6,7 +6,7 @@ public class Pathfind : MonoBehaviour
 	/// <summary>
 	/// The last Pathfind to run Awake becomes the instance.
 	/// </summary>
-	private static Pathfind mInstance;
+	private static Pathfind sInstance;
 	
 	public int MinRadius;
 	public uint MapRadius;
@@ -18,12 +18,12 @@ public class Pathfind : MonoBehaviour
 	
 	public static Pathfind Get
 	{
-		get { return mInstance; }
+		get { return sInstance; }
 	}
 	
 	private void Awake()
 	{
-		mInstance = this;
+		sInstance = this;
 		this.Graph = new Graph(Nodes, MapRadius);
 		mAStar = new AStar(this.Graph);
 	}
@@ -174,19 +174,19 @@ public class Node
 	}
 
 	/// <summary>
-	/// Average of the edge midpoints. With no edges num is 0 and the result is NaN.
+	/// Average of the edge midpoints. With no edges count is 0 and the result is NaN.
 	/// </summary>
 	public Vector2 GetPointInsidePolygon() 
 	{
 		Vector2 middle = Vector2.zero;
-		int num = 0;
+		int count = 0;
 		
 		for (int i = 0; i < Edges.Count; i++) {
 			middle += Edges[i].M;
-			num++;
+			count++;
 		}
 		
-		middle /= num;
+		middle /= count;
 		return middle;
 	}
 	

@@ -2,12 +2,12 @@ using UnityEngine;
 
 public class SceneAdditionalObjects : MonoBehaviour {
 
-    private static SceneAdditionalObjects mInstance;
+    private static SceneAdditionalObjects sInstance;
 
     #region Public Properties
     public static SceneAdditionalObjects Get
     {
-        get { return mInstance; }
+        get { return sInstance; }
     }
     #endregion
 
@@ -17,7 +17,7 @@ public class SceneAdditionalObjects : MonoBehaviour {
     #region Private Methods
     void OnEnable()
     {
-        mInstance = this;
+        sInstance = this;
     }
 
     public void Show(bool show)

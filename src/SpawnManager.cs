@@ -13,11 +13,11 @@ public class SpawnManager : MonoBehaviour
     /// Set in Awake, so Get is null until then, and the last instance to wake replaces any earlier
     /// one.
     /// </summary>
-    private static SpawnManager mInstance;
+    private static SpawnManager sInstance;
 
     public static SpawnManager Get
     {
-        get { return mInstance; }
+        get { return sInstance; }
     }
 
     public Transform PlayerSpawnPositions;
@@ -25,6 +25,6 @@ public class SpawnManager : MonoBehaviour
 
     private void Awake()
     {
-        mInstance = this;
+        sInstance = this;
     }
 }

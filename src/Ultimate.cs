@@ -19,8 +19,8 @@ public class Ultimate : MonoBehaviour
 
     public bool IsReady { get { return mUltimateCooldown <= 0f; } }
 
-    private static Ultimate mInstance;
-    public static Ultimate Get { get { return mInstance; } }
+    private static Ultimate sInstance;
+    public static Ultimate Get { get { return sInstance; } }
 
     private PerkConfig mPerk;
     private float mUltimateCooldown;
@@ -28,7 +28,7 @@ public class Ultimate : MonoBehaviour
     #region UNITYMETHODS
     void Awake()
     {
-        mInstance = this;
+        sInstance = this;
 
         Icon.enabled = false;
 
