@@ -427,14 +427,12 @@ public class Game : MonoBehaviour
 
     public static Vector3 GetPosUnderMouse()
     {
-        var pos = GetWorldPositionOnPlane(Input.mousePosition);
-        return pos;
+        return GetWorldPositionOnPlane(Input.mousePosition);
     }
 
     public static Vector3 GetPosUnderMouseOnGround()
     {
-        var pos = GetWorldPositionOnGround(Input.mousePosition);
-        return pos;
+        return GetWorldPositionOnGround(Input.mousePosition);
     }
 
     public static Vector3 GetWorldPositionOnPlane(Vector3 screenPosition)
@@ -470,10 +468,10 @@ public class Game : MonoBehaviour
     {
         for (int i = 0; i < WaveOnlyObjectsRoot.childCount; i++)
         {
-            var enemy = WaveOnlyObjectsRoot.GetChild(i).GetComponent<PhotonView>();
-            if (enemy && enemy.isMine)
+            var view = WaveOnlyObjectsRoot.GetChild(i).GetComponent<PhotonView>();
+            if (view && view.isMine)
             {
-                PhotonNetwork.Destroy(enemy.gameObject);
+                PhotonNetwork.Destroy(view.gameObject);
             }
         }
     }
@@ -483,10 +481,10 @@ public class Game : MonoBehaviour
     {
         for (int i = 0; i < PowerUpsRoot.childCount; i++)
         {
-            var enemy = PowerUpsRoot.GetChild(i).GetComponent<PhotonView>();
-            if (enemy && enemy.isMine)
+            var view = PowerUpsRoot.GetChild(i).GetComponent<PhotonView>();
+            if (view && view.isMine)
             {
-                PhotonNetwork.Destroy(enemy.gameObject);
+                PhotonNetwork.Destroy(view.gameObject);
             }
         }
     }
@@ -507,10 +505,10 @@ public class Game : MonoBehaviour
     {
         for (int i = 0; i < SceneObjectsRoot.childCount; i++)
         {
-            var enemy = SceneObjectsRoot.GetChild(i).GetComponent<PhotonView>();
-            if (enemy && enemy.isMine)
+            var view = SceneObjectsRoot.GetChild(i).GetComponent<PhotonView>();
+            if (view && view.isMine)
             {
-                PhotonNetwork.Destroy(enemy.gameObject);
+                PhotonNetwork.Destroy(view.gameObject);
             }
         }
     }
@@ -609,8 +607,7 @@ public class Game : MonoBehaviour
                 blueTeam++;
         }
 
-        var minTeam = Mathf.Min(orangeTeam, blueTeam);
-        return minTeam;
+        return Mathf.Min(orangeTeam, blueTeam);
     }
 
      public int GetTeam()
@@ -632,8 +629,6 @@ public class Game : MonoBehaviour
 
         // Joins the smaller team, and ties go to 2. For example, 2 vs 2 gives 2, and 1 orange vs 2
         // blue gives 1.
-        var myTeam = orangeTeam >= blueTeam ? 2 : 1;
-
-        return myTeam;
+        return orangeTeam >= blueTeam ? 2 : 1;
     }
 }

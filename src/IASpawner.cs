@@ -110,8 +110,7 @@ public class IASpawner : MonoBehaviour
 	{
 		WaveDesc waveDesc = Squads[UnityEngine.Random.Range(0, Squads.Count)];
 		System.Random rnd = new System.Random();
-		List<SquadInfo> result = waveDesc.Squad.OrderBy(item => rnd.Next()).ToList();
-		return result;
+		return waveDesc.Squad.OrderBy(item => rnd.Next()).ToList();
 	}
 
 	private IEnumerator SpawnSquad()

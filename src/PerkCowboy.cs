@@ -61,8 +61,7 @@ public class PerkCowboy : Perk
         spawnGunTransform.parent = mPlayer.WeaponAnchor;
         spawnGunTransform.localPosition = Vector3.zero;
         LoadWeapon();
-        Collider[] enemies = null;
-        enemies = Physics.OverlapSphere(transform.position, DetectionRadius, (int)Layers.Enemies, QueryTriggerInteraction.Ignore);
+        Collider[] enemies = Physics.OverlapSphere(transform.position, DetectionRadius, (int)Layers.Enemies, QueryTriggerInteraction.Ignore);
         // Sorted nearest first, so the closest enemies are marked and shot first.
         Character.SortByDistance(transform.position, enemies);
 

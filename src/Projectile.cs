@@ -161,7 +161,7 @@ public class Projectile : MonoBehaviour
                     }
 
                 }
-                else if (!((object)Weapon.Owner is PlayerController) && character.MyPhotonView.isMine)
+                else if (!(Weapon.Owner is PlayerController) && character.MyPhotonView.isMine)
                 {
                     // Can receive projectile from a sentry, but not from another remote player
                     character.Hit(Owner, Damage, Vector3.zero, StunTime);
