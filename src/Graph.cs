@@ -183,14 +183,14 @@ public class Graph
             return true;
         }
         var current = startNode;
-        var checkedNode = new List<Edge>();
+        var usedEdges = new List<Edge>();
         while (current != null)
         {
             Edge acceptedEdge = null;
             for (int i = 0; i < current.Edges.Count; i++)
             {
                 var edge = current.Edges[i];
-                if (checkedNode.Contains(edge))
+                if (usedEdges.Contains(edge))
                 {
                     continue;
                 }
@@ -199,7 +199,7 @@ public class Graph
                 if (segment.Intersects(edge) >= 0)
                 {
                     acceptedEdge = edge;
-                    checkedNode.Add(acceptedEdge);
+                    usedEdges.Add(acceptedEdge);
                     break;
                 }
             }

@@ -234,7 +234,7 @@ public class IAController : Character
 		PlayerController player = collision.gameObject.GetComponent<PlayerController>();
 		// Only the client that owns the player applies the contact, so it is counted once across
 		// the network. The enemy also takes 1 damage.
-		if (player != null && !player.IsInvicible && player.MyPhotonView.isMine)
+		if (player != null && !player.IsInvincible && player.MyPhotonView.isMine)
 		{
 			if (HP > 0)
 			{
@@ -440,9 +440,9 @@ public class IAController : Character
 	/// Depth-limited search over 8 neighbours, skipping the step back to prevPoint and obstructed
 	/// steps. It returns the largest squared distance to mPlayer reached at depth 0, and result is
 	/// the first step toward it. Depth 2 explores up to 8³ = 512 leaves. If every step is blocked
-	/// it returns 0 and result stays zero. mPlayer must be set.
+	/// it returns 0 and result is the point itself. mPlayer must be set.
 	/// </summary>
-	protected float GetFarthestTarget(Vector3 point, Vector3 prevPoint, int step, out Vector3 result)
+	protected float GetFarthestTarget(Vector3 point, Vector3 prevPoint, int depth, out Vector3 result)
 	{
 		List <Vector3> steps = new List <Vector3>();
 		steps.Add(new Vector3(point.x + STEP, point.y, point.z));
@@ -462,31 +462,31 @@ public class IAController : Character
 		result = point;
 		for (int i = 0; i < steps.Count; i++)
 		{
-			Vector3 step0 = steps[i];
-			if (step0 == prevPoint)
+			Vector3 next = steps[i];
+			if (next == prevPoint)
 			{
 				continue;
 			}
 
-			if (Pathfind.Get.IsPointAnObstruction(step0, point, playerDistanceLimit))
+			if (Pathfind.Get.IsPointAnObstruction(next, point, playerDistanceLimit))
 			{
 				continue;
 			}
 
-			if (step == 0)
+			if (depth == 0)
 			{
-				distance = (player - step0).sqrMagnitude;
+				distance = (player - next).sqrMagnitude;
 			}
 			else
 			{
 				Vector3 _;
-				distance = GetFarthestTarget(step0, point, step - 1, out _);
+				distance = GetFarthestTarget(next, point, depth - 1, out _);
 			}
 
 			if (distance > bestDistance)
 			{
 				bestDistance = distance;
-				result = step0;
+				result = next;
 			}
 		}
 

@@ -13,7 +13,7 @@ public class MRTIA : Character
 
 	private bool mDead;
 	private float mOffset;
-	private float JumpAnimationLenght = 0.5f;
+	private float JumpAnimationLength = 0.5f;
 
 	protected override void Awake()
 	{
@@ -87,7 +87,7 @@ public class MRTIA : Character
 	}
 
 	private IEnumerator DestroyGameObject(){
-		yield return new WaitForSeconds(JumpAnimationLenght);
+		yield return new WaitForSeconds(JumpAnimationLength);
 		if (DeathFx != null) {
 			GameObject go = PoolManager.Get.GetObject(DeathFx);
 			go.transform.position = transform.position + (DeathFxOffset * Vector3.up);

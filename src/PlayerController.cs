@@ -62,7 +62,7 @@ public class PlayerController : Character
 
     public bool IsFullHP { get { return HP >= mCurrentMaxHp; } }
     public bool ShieldDamaged { get { return Shield < MaxShield; } }
-    public bool IsInvicible { get { return Time.timeSinceLevelLoad < mInvincibleUntil; } }
+    public bool IsInvincible { get { return Time.timeSinceLevelLoad < mInvincibleUntil; } }
     /// <summary>
     /// 1 when the dash is ready, rising from 0 during its cooldown.
     /// </summary>
@@ -371,7 +371,7 @@ public class PlayerController : Character
     /// </summary>
     public override void Hit(Character attacker, float damage, Vector3 bump, float stun = 0f)
     {
-        if (State != PlayerState.Alive || HP <= 0 || Immune || IsInvicible || (attacker != null && attacker.Team == Team))
+        if (State != PlayerState.Alive || HP <= 0 || Immune || IsInvincible || (attacker != null && attacker.Team == Team))
         {
             return;
         }

@@ -65,7 +65,7 @@ public class PowerUp : MonoBehaviour
 
             if(spawnerId >= 0)
             {
-                ObjectSpawner spawner = ObjectSpawner.GetSpawner((int)MyPhotonView.instantiationData[0]);
+                ObjectSpawner spawner = ObjectSpawner.GetSpawner(spawnerId);
 
                 if(spawner != null)
                 {
@@ -283,9 +283,8 @@ public class PowerUp : MonoBehaviour
 
                 player.MyPhotonView.RPC("AddBuddyXP", PhotonTargets.All, Amount * BuddyXp.Get.XpByMedal, false);
 
-                int receivedMedalAmount = Amount;
                 GameObject gaugeFill = Instantiate(ObjectToInstantiate);
-                gaugeFill.GetComponent<ActivateDropMedalUI>().Init(gameObject, receivedMedalAmount);
+                gaugeFill.GetComponent<ActivateDropMedalUI>().Init(gameObject, Amount);
                 gaugeFill.transform.parent = FollowPlayer.Get.transform;
                 gaugeFill.transform.position = Vector3.zero;
                 gaugeFill.transform.localScale = Vector3.one;
@@ -353,14 +352,14 @@ public class PowerUp : MonoBehaviour
         mWeaponObject = PoolManager.Get.GetObject(WeaponsManager.Get.Weapons[Index]);
         // Holds the weapon prefab's local position. It is scaled by 1.5 along with the mesh and
         // lifted 10 units so the weapon shows above the pickup.
-        Vector3 localWeaponscale = mWeaponObject.transform.localPosition;
+        Vector3 localWeaponPosition = mWeaponObject.transform.localPosition;
         mWeaponObject.transform.parent = transform.GetChild(0);
         mWeaponObject.transform.localScale = 1.5f * Vector3.one;
-        mWeaponObject.transform.localPosition = 1.5f * localWeaponscale + 10f * Vector3.up;
+        mWeaponObject.transform.localPosition = 1.5f * localWeaponPosition + 10f * Vector3.up;
 
-        Weapon weaponComoponent = mWeaponObject.GetComponent<Weapon>();
-        weaponComoponent.BulletAnchor.GetComponent<LaserSight>().enabled = false;
-        PowerUpSprite = weaponComoponent.WeaponSprite;
+        Weapon weapon = mWeaponObject.GetComponent<Weapon>();
+        weapon.BulletAnchor.GetComponent<LaserSight>().enabled = false;
+        PowerUpSprite = weapon.WeaponSprite;
         Level = WeaponsManager.Get.GetWeaponLevel(Index);
     }
 
@@ -368,8 +367,8 @@ public class PowerUp : MonoBehaviour
     {
         if(PowerUpType == Type.Weapon)
         {
-            Weapon weaponComoponent = WeaponsManager.Get.Weapons[Index].GetComponent<Weapon>();
-            PowerUpSprite = weaponComoponent.WeaponSprite;
+            Weapon weapon = WeaponsManager.Get.Weapons[Index].GetComponent<Weapon>();
+            PowerUpSprite = weapon.WeaponSprite;
         }
 
         // A second RPC makes every client play the sound and apply PickUp to the same player.

@@ -193,7 +193,7 @@ public class MatchTests : GameTest
     {
         PlayerController player = StartMatch();
         // Just spawned: no damage yet.
-        Assert.True(player.IsInvicible);
+        Assert.True(player.IsInvincible);
         player.Hit(null, 30, Vector3.zero);
         Assert.Equal(player.MaxShield, player.Shield);
 
