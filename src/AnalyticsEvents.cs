@@ -91,9 +91,7 @@ public class AnalyticsEvents : MonoBehaviour
         int tRandom1 = UnityEngine.Random.Range(0, 1000000);
         int tRandom2 = UnityEngine.Random.Range(0, 1000000);
 
-        String tID = tTimestamp.ToString() + tRandom1.ToString("D6") + tRandom2.ToString("D6");
-
-        return tID;
+        return tTimestamp.ToString() + tRandom1.ToString("D6") + tRandom2.ToString("D6");
     }
 
     private void SetDefaultIntValues(string[] data)
@@ -311,7 +309,7 @@ public class AnalyticsEvents : MonoBehaviour
         return tResult;
     }
 
-    public IEnumerator HttpRequest(string page, string strToEncrypt, WWWForm parameters)
+    public IEnumerator HttpRequest(string page, string textToHash, WWWForm parameters)
     {
         // Format the address
         string address = ServerUrl + page;
@@ -320,7 +318,7 @@ public class AnalyticsEvents : MonoBehaviour
         if (parameters != null)
         {
             // Calculate the hash
-            string hash = Utils.Md5Sum(strToEncrypt + PrivateKey);
+            string hash = Utils.Md5Sum(textToHash + PrivateKey);
             parameters.AddField("hash", hash);
 
             WWW www = new WWW(address, parameters);

@@ -237,8 +237,7 @@ public class Chest
         float variation = (TitleData.Get.Economy.MedalsVariation / 100f);
         float value = UnityEngine.Random.Range(finalMedals * (1 - variation), finalMedals * (1 + variation));
 
-        int count = Mathf.RoundToInt(value);
-        return count;
+        return Mathf.RoundToInt(value);
     }
 
     int GetGemCount()
@@ -253,8 +252,7 @@ public class Chest
         float value = UnityEngine.Random.Range(finalGems, maxGems);
         value = Mathf.Max(1, value);
 
-        int count = Mathf.RoundToInt(value);
-        return count;
+        return Mathf.RoundToInt(value);
     }
 
     int GetItemCount(Reward reward)
@@ -273,9 +271,7 @@ public class Chest
         float maxItemCount = 2 * finalItemCount;
         float value = (baseItemCount <= 0) ? finalItemCount : UnityEngine.Random.Range(finalItemCount, maxItemCount);
         value = Mathf.Max(1, value);
-        int count = Mathf.RoundToInt(value);
-
-        return count;
+        return Mathf.RoundToInt(value);
     }
 
     float GetBaseItemCount(Reward reward)

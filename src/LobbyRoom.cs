@@ -79,7 +79,7 @@ public class LobbyRoom : MonoBehaviour
             if (lPlayer.HasFocus && lPlayer.Ping < lBestPing)
             {
                 //On a trouve qqn
-                lBestPing = (int)lPlayer.Ping;
+                lBestPing = lPlayer.Ping;
                 lTarget = lPlayer;
             }
         }
@@ -194,15 +194,15 @@ public class LobbyRoom : MonoBehaviour
     {
         if (PhotonNetwork.room != null)
         {
-            int lLeapsedPlayers = 0;
+            int lHumanPlayers = 0;
 
             for (int i = 0; i < mPlayers.Count; i++)
             {
                 if (!mPlayers[i].IsIA)
-                    ++lLeapsedPlayers;
+                    ++lHumanPlayers;
             }
 
-            bool lWillBePublic = lLeapsedPlayers < TitleData.Get.MaxMatchmakingPlayers;
+            bool lWillBePublic = lHumanPlayers < TitleData.Get.MaxMatchmakingPlayers;
 
             PhotonNetwork.room.IsVisible = lWillBePublic;
         }

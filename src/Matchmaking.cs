@@ -328,17 +328,16 @@ public class Matchmaking : Photon.MonoBehaviour
         RoomOptions lRoomOptions = new RoomOptions();
 
         //Creation d'un nom de room unique
-        string lRandomManner = string.Empty;
+        string lRandomDigits = string.Empty;
 
         // Random.Range with ints returns 0 to 9, giving ten digits. The UTC timestamp in "s"
         // format (yyyy-MM-ddTHH:mm:ss) follows them.
         for (int i = 0; i < 10; i++)
         {
-            string lRan = Mathf.Ceil(UnityEngine.Random.Range(0, 10)).ToString();
-            lRandomManner += lRan;
+            lRandomDigits += Mathf.Ceil(UnityEngine.Random.Range(0, 10)).ToString();
         }
 
-        mRoomName = lRandomManner + DateTime.UtcNow.ToString("s");
+        mRoomName = lRandomDigits + DateTime.UtcNow.ToString("s");
 
         InHighPingRoom = PhotonNetwork.networkingPeer.RoundTripTime > PING_LIMIT;
 
