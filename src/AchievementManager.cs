@@ -242,7 +242,7 @@ public class AchievementManager : MonoBehaviour
                     break;
 
                 case AcvType.ACV_REVIDED:
-                    a.UpdateValue(GameData.Get.RevivedFalledPlayersCount);
+                    a.UpdateValue(GameData.Get.RevivedFallenPlayersCount);
                     break;
 
                 case AcvType.ACV_KILL_BOSS_ARENA01:

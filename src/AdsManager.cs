@@ -4,7 +4,7 @@ using UnityEngine.Advertisements;
 /// <summary>
 /// Shows the ad network's rewarded videos and interstitials. A finished rewarded video raises
 /// RewardedVideoCompleted, then every rewarded video raises RewardedVideoHidden when it closes; an
-/// interstitial raises InsterstitialCompleted when it closes.
+/// interstitial raises InterstitialCompleted when it closes.
 /// </summary>
 public class AdsManager
 {
@@ -23,7 +23,7 @@ public class AdsManager
 
     public event Action RewardedVideoCompleted;
     public event Action RewardedVideoHidden;
-    public event Action InsterstitialCompleted;
+    public event Action InterstitialCompleted;
 
     /// <summary>
     /// False when no video is ready for the placement; nothing is raised then.
@@ -65,9 +65,9 @@ public class AdsManager
 
     void OnInterstitialResult(ShowResult result)
     {
-        if (InsterstitialCompleted != null)
+        if (InterstitialCompleted != null)
         {
-            InsterstitialCompleted();
+            InterstitialCompleted();
         }
     }
 }

@@ -24,7 +24,7 @@ public class GameData
     public List<DailyObjective> Dailies = new List<DailyObjective>();
 
     public float DamageCount;
-    public int RevivedFalledPlayersCount;
+    public int RevivedFallenPlayersCount;
 
     Dictionary<string, int> mEnemies = new Dictionary<string, int>();
     Dictionary<string, int> mWeapons = new Dictionary<string, int>();
@@ -41,7 +41,7 @@ public class GameData
     public void ResetValue()
     {
         DamageCount = 0;
-        RevivedFalledPlayersCount = 0;
+        RevivedFallenPlayersCount = 0;
         mEnemies.Clear();
         mWeapons.Clear();
         mSkins.Clear();

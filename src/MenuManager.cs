@@ -204,7 +204,7 @@ public class MenuManager : MonoBehaviour
             mVideoCount = 0;
             if (AdsManager.Get.ShowInterstitial("Interstitial"))
             {
-                AdsManager.Get.InsterstitialCompleted += Get_InsterstitialCompleted;
+                AdsManager.Get.InterstitialCompleted += Get_InterstitialCompleted;
                 Sound.Get.ChangeMusicVolume(0.0f);
                 return true;
             }
@@ -212,9 +212,9 @@ public class MenuManager : MonoBehaviour
         return false;
     }
 
-    private void Get_InsterstitialCompleted()
+    private void Get_InterstitialCompleted()
     {
-        AdsManager.Get.InsterstitialCompleted -= Get_InsterstitialCompleted;
+        AdsManager.Get.InterstitialCompleted -= Get_InterstitialCompleted;
         if (PlayerData.Get.MyCookieData.MusicOn)
             Sound.Get.ChangeMusicVolume(1.0f);
     }

@@ -279,7 +279,7 @@ public class PlayerData : MonoBehaviour
         }
     }
 
-    public void SubstractMedals(int amount)
+    public void SubtractMedals(int amount)
     {
         Currencies.Medals -= amount;
         RaiseMedals(-amount, true);
@@ -428,7 +428,7 @@ public class PlayerData : MonoBehaviour
         weapon.Count -= upgrade.CardsRequired;
         weapon.Level = GetWeaponLevel(weapon.Name) + 1;
         mWeaponLevels[weapon.Name] = weapon.Level;
-        SubstractMedals(upgrade.MedalsRequired);
+        SubtractMedals(upgrade.MedalsRequired);
         if (!IsGuest)
         {
             PlayFabServer.Get.AddCurrency("MD", -upgrade.MedalsRequired);

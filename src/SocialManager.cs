@@ -386,16 +386,16 @@ public class SocialManager : MonoBehaviour
        public void MessageHandling(string sender, string message)
        {
            string[] data = message.Split('|');
-           MessageEnum messageE;
+           MessageEnum messageType;
            if (data.Length > 1)
            {
-               messageE = (MessageEnum)Enum.Parse(typeof(MessageEnum), data[0]);
+               messageType = (MessageEnum)Enum.Parse(typeof(MessageEnum), data[0]);
            }
            else
            {
-               messageE = (MessageEnum)Enum.Parse(typeof(MessageEnum), message);
+               messageType = (MessageEnum)Enum.Parse(typeof(MessageEnum), message);
            }
-           switch (messageE)
+           switch (messageType)
            {
                case MessageEnum.PartyInvitation:
                    NotificationManager.Get.AddNotif(RequestEnum.PartyRequest, sender, data[1], data[2], data[3]);

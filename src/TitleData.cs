@@ -36,7 +36,7 @@ public class TitleData
     }
 
     [Serializable]
-    class List<T>
+    class Wrapper<T>
     {
         public T[] Items;
     }
@@ -79,9 +79,9 @@ public class TitleData
         if (data.TryGetValue("Economy", out value))
             Economy = JsonUtility.FromJson<EconomyInfo>(value);
         if (data.TryGetValue("ChestConfigs", out value))
-            ChestConfigs = JsonUtility.FromJson<List<ChestConfig>>(value).Items;
+            ChestConfigs = JsonUtility.FromJson<Wrapper<ChestConfig>>(value).Items;
         if (data.TryGetValue("BigBundleConfigs", out value))
-            BigBundleConfigs = JsonUtility.FromJson<List<BigBundleConfig>>(value).Items;
+            BigBundleConfigs = JsonUtility.FromJson<Wrapper<BigBundleConfig>>(value).Items;
         if (data.TryGetValue("Promo", out value))
             Promo = JsonUtility.FromJson<PromoInfo>(value);
         if (data.TryGetValue("ScoreXP", out value))

@@ -146,7 +146,7 @@ public class UIFragmentShop : MonoBehaviour
         {
             Sound.Get.Play(SoundNames.UI_BUY_CHESTS);
 
-            PlayerData.Get.SubstractMedals(mPrice);
+            PlayerData.Get.SubtractMedals(mPrice);
             PlayerData.Get.MyUserData.OffersBought[mOfferIndex]++;
 
             BuyAnimation.Play("A_UI_BuyDailyOffer");

@@ -55,7 +55,7 @@ public class BackendTests : GameTest
         data.MedalsUpdated += (a, d) => medals.Add((a, d));
 
         data.AddGems(-30);
-        data.SubstractMedals(20);
+        data.SubtractMedals(20);
         Assert.Equal((-30, false), gems.Last());
         Assert.Equal((-20, true), medals.Last());
         Assert.Equal(70, data.Currencies.Gems);
