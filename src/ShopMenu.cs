@@ -90,16 +90,16 @@ public class ShopMenu : Menu
 		List<int> list = new List<int>();
 		for (int i = 0; i < WeaponsManager.Get.Weapons.Count; i++)
 		{
-			Weapon component = WeaponsManager.Get.Weapons[i].GetComponent<Weapon>();
-			if (!component.Config.Locked)
+			Weapon weapon = WeaponsManager.Get.Weapons[i].GetComponent<Weapon>();
+			if (!weapon.Config.Locked)
 			{
 				if (i != previousOffer)
 				{
-					if (component.Type == Weapon.WeaponType.Primary)
+					if (weapon.Type == Weapon.WeaponType.Primary)
 					{
-						if (component.Rarity == rarity)
+						if (weapon.Rarity == rarity)
 						{
-							if (WeaponsManager.Get.GetWeaponUpgrade(component).CardsRequired != 0)
+							if (WeaponsManager.Get.GetWeaponUpgrade(weapon).CardsRequired != 0)
 							{
 								list.Add(i);
 							}
@@ -110,8 +110,7 @@ public class ShopMenu : Menu
 		}
 		if (list.Count > 0)
 		{
-			int num = list[UnityEngine.Random.Range(0, list.Count)];
-			return num;
+			return list[UnityEngine.Random.Range(0, list.Count)];
 		}
 		return previousOffer;
 	}
@@ -159,7 +158,7 @@ public class ShopMenu : Menu
 
 	public void UpdateLittleBundle()
 	{
-		bool flag = false;
+		bool bundleShown = false;
 		// The promo bundle shows only before its expiration and only while its name is absent from
 		// UniquePurchases. Its first item must also resolve to a weapon. Otherwise the video gem
 		// slot takes its place.
@@ -171,19 +170,19 @@ public class ShopMenu : Menu
 				{
 					if (string.IsNullOrEmpty(PlayerData.Get.MyUserData.UniquePurchases) || (!PlayerData.Get.MyUserData.UniquePurchases.Contains(TitleData.Get.Promo.LittleBundleName) && this.mLittleBundles[i].Items.Count > 0))
 					{
-						GameObject gameObject;
-						if (WeaponsManager.Get.WeaponsDict.TryGetValue(this.mLittleBundles[i].Items[0], out gameObject))
+						GameObject weaponObject;
+						if (WeaponsManager.Get.WeaponsDict.TryGetValue(this.mLittleBundles[i].Items[0], out weaponObject))
 						{
-							flag = true;
-							this.LittleBundleShop.Init(this.mLittleBundles[i], gameObject.GetComponent<Weapon>());
+							bundleShown = true;
+							this.LittleBundleShop.Init(this.mLittleBundles[i], weaponObject.GetComponent<Weapon>());
 							break;
 						}
 					}
 				}
 			}
 		}
-		this.LittleBundleShop.gameObject.SetActive(flag);
-		this.VideoGem.gameObject.SetActive(!flag);
+		this.LittleBundleShop.gameObject.SetActive(bundleShown);
+		this.VideoGem.gameObject.SetActive(!bundleShown);
 	}
 
 	private void LoadStoreItems()
@@ -227,27 +226,27 @@ public class ShopMenu : Menu
 		// Medals fill the slots in Id order. Spare slots are hidden, and items beyond the slot
 		// count are not shown.
 		this.mMedals = this.mMedals.OrderBy((StoreItemInfo x) => x.Id).ToList<StoreItemInfo>();
-		UIMedalShop uimedalShop = null;
-		float num = 0f;
+		UIMedalShop bestValueShop = null;
+		float bestRatio = 0f;
 		for (int i = 0; i < this.MedalsGrid.childCount; i++)
 		{
 			Transform child = this.MedalsGrid.GetChild(i);
-			UIMedalShop component = child.GetComponent<UIMedalShop>();
+			UIMedalShop medalShop = child.GetComponent<UIMedalShop>();
 			if (i < this.mMedals.Count)
 			{
 				child.gameObject.SetActive(true);
-				component.Init(this.mMedals[i]);
-				component.BestValue.SetActive(false);
+				medalShop.Init(this.mMedals[i]);
+				medalShop.BestValue.SetActive(false);
 				// Best value is the highest medals-per-gem ratio, e.g. 100/10 = 10 beats 250/30 ≈
 				// 8.3. Free items are skipped, which avoids dividing by zero, and ties keep the
 				// earlier slot.
-				if (component.GemPrice > 0)
+				if (medalShop.GemPrice > 0)
 				{
-					float num2 = (float)component.Medals / (float)component.GemPrice;
-					if (num2 > num)
+					float ratio = (float)medalShop.Medals / medalShop.GemPrice;
+					if (ratio > bestRatio)
 					{
-						num = num2;
-						uimedalShop = component;
+						bestRatio = ratio;
+						bestValueShop = medalShop;
 					}
 				}
 			}
@@ -256,9 +255,9 @@ public class ShopMenu : Menu
 				child.gameObject.SetActive(false);
 			}
 		}
-		if (uimedalShop != null)
+		if (bestValueShop != null)
 		{
-			uimedalShop.BestValue.SetActive(true);
+			bestValueShop.BestValue.SetActive(true);
 		}
 	}
 
@@ -269,11 +268,11 @@ public class ShopMenu : Menu
 		for (int i = 0; i < this.ChestsGrid.childCount; i++)
 		{
 			Transform child = this.ChestsGrid.GetChild(i);
-			UIChestShop component = child.GetComponent<UIChestShop>();
+			UIChestShop chestShop = child.GetComponent<UIChestShop>();
 			if (i < this.mChests.Count)
 			{
 				child.gameObject.SetActive(true);
-				component.Init(this.mChests[i]);
+				chestShop.Init(this.mChests[i]);
 			}
 			else
 			{
@@ -289,14 +288,14 @@ public class ShopMenu : Menu
 		Dictionary<string, string> dictionary = new Dictionary<string, string>();
 		// The third slot is Epic with probability RatioEpicOnLegendary (0.75), otherwise
 		// Legendary. Players below MinLevelForLegendary (20) always get Epic.
-		bool flag = UnityEngine.Random.value < ShopMenu.RatioEpicOnLegendary;
+		bool epicOffer = UnityEngine.Random.value < ShopMenu.RatioEpicOnLegendary;
 		if (PlayerData.Get.StatsData.Level < ShopMenu.MinLevelForLegendary)
 		{
-			flag = true;
+			epicOffer = true;
 		}
 		PlayerData.Get.MyUserData.Offers[0] = ShopMenu.GetOffer(PlayerData.Get.MyUserData.Offers[0], RewardRarity.Common);
 		PlayerData.Get.MyUserData.Offers[1] = ShopMenu.GetOffer(PlayerData.Get.MyUserData.Offers[1], RewardRarity.Rare);
-		PlayerData.Get.MyUserData.Offers[2] = ShopMenu.GetOffer(PlayerData.Get.MyUserData.Offers[2], (!flag) ? RewardRarity.Legendary : RewardRarity.Epic);
+		PlayerData.Get.MyUserData.Offers[2] = ShopMenu.GetOffer(PlayerData.Get.MyUserData.Offers[2], (!epicOffer) ? RewardRarity.Legendary : RewardRarity.Epic);
 		// The new offers start with zero bought and the bundle unbought. The whole set is then
 		// written to the server, and Achievements goes only when it is non-empty.
 		PlayerData.Get.MyUserData.OffersBought[0] = 0;

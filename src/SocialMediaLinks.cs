@@ -79,36 +79,36 @@ public class SocialMediaLinks : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Expects "network,action", e.g. "facebook,like". Input without a comma throws when array[1]
+	/// Expects "network,action", e.g. "facebook,like". Input without a comma throws when parts[1]
 	/// is read.
 	/// </summary>
 	public void OnClickSocialMediaLinks(string rawArrayString)
 	{
-		string[] array = rawArrayString.Split(new char[]
+		string[] parts = rawArrayString.Split(new char[]
 		{
 			','
 		});
-		string text = array[0];
-		string text2 = array[1];
+		string network = parts[0];
+		string action = parts[1];
 		// The echo appears only while a Cheats instance exists.
 		if (Cheats.Get != null)
 		{
-			Debug.Log(text + " " + text2);
+			Debug.Log(network + " " + action);
 		}
-		if (text == "facebook")
+		if (network == "facebook")
 		{
-			if (text2 == "like")
+			if (action == "like")
 			{
 				PlayerData.Get.FacebookLike(true);
 			}
-			else if (text2 == "unlike")
+			else if (action == "unlike")
 			{
 				PlayerData.Get.FacebookLike(false);
 			}
 		}
 		// Every call is logged as "SM_" plus the network, with the action as the label. Only
 		// facebook like and unlike change player data.
-		AnalyticsEvents.Get.LogUIEvent("SM_" + text, text2);
+		AnalyticsEvents.Get.LogUIEvent("SM_" + network, action);
 	}
 
 	public Text Version;

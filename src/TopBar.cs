@@ -32,46 +32,45 @@ public class TopBar : MonoBehaviour
 
 	public void UpdateSkins(bool refresh)
 	{
-		int num = 0;
+		int newSkins = 0;
 		for (int i = 0; i < PlayerData.Get.Inventory.Skins.Count; i++)
 		{
 			SkinInfo skinInfo = PlayerData.Get.Inventory.Skins[i];
 			if (skinInfo.New)
 			{
-				num++;
+				newSkins++;
 			}
 		}
-		this.SkinsNotificationsText.text = num.ToString();
-		bool active = num != 0;
+		this.SkinsNotificationsText.text = newSkins.ToString();
 		// The badge hides when no skin is flagged new.
-		this.SkinsNotifications.SetActive(active);
+		this.SkinsNotifications.SetActive(newSkins != 0);
 	}
 
 	public void UpdateWeapons(bool refresh)
 	{
-		int num = 0;
-		int num2 = 0;
+		int newWeapons = 0;
+		int upgradableWeapons = 0;
 		for (int i = 0; i < PlayerData.Get.Inventory.Weapons.Count; i++)
 		{
 			WeaponInfo weaponInfo = PlayerData.Get.Inventory.Weapons[i];
 			if (weaponInfo.New)
 			{
-				num++;
+				newWeapons++;
 			}
 			// weaponInfo.Index indexes WeaponsManager.Weapons.
-			Weapon component = WeaponsManager.Get.Weapons[weaponInfo.Index].GetComponent<Weapon>();
-			WeaponUpgrade weaponUpgrade = WeaponsManager.Get.GetWeaponUpgrade(component);
+			Weapon weapon = WeaponsManager.Get.Weapons[weaponInfo.Index].GetComponent<Weapon>();
+			WeaponUpgrade weaponUpgrade = WeaponsManager.Get.GetWeaponUpgrade(weapon);
 			// Counts weapons holding enough cards for their next upgrade. A CardsRequired of 0
 			// never counts.
 			if (weaponUpgrade.CardsRequired > 0 && weaponInfo.Count >= weaponUpgrade.CardsRequired)
 			{
-				num2++;
+				upgradableWeapons++;
 			}
 		}
-		this.WeaponsNotificationsText.text = num.ToString();
-		this.WeaponsNotifications.SetActive(num > 0);
-		this.WeaponsUpgradeNotificationsText.text = num2.ToString();
-		this.WeaponsUpgradeNotifications.SetActive(num2 > 0);
+		this.WeaponsNotificationsText.text = newWeapons.ToString();
+		this.WeaponsNotifications.SetActive(newWeapons > 0);
+		this.WeaponsUpgradeNotificationsText.text = upgradableWeapons.ToString();
+		this.WeaponsUpgradeNotifications.SetActive(upgradableWeapons > 0);
 	}
 
 	public GameObject SkinsNotifications;

@@ -65,22 +65,22 @@ public class UIBigBundleShop : MonoBehaviour
 	/// </summary>
 	public static ShopBundle GenerateShopBundle()
 	{
-		BigBundleConfig bigBundleConfig = TitleData.Get.BigBundleConfigs[UnityEngine.Random.Range(0, TitleData.Get.BigBundleConfigs.Length)];
-		BigBundleConfig bigBundleConfig2 = new BigBundleConfig();
-		bigBundleConfig2.Chest = bigBundleConfig.Chest;
-		bigBundleConfig2.Fragments = bigBundleConfig.Fragments;
-		bigBundleConfig2.HardCurrency = bigBundleConfig.HardCurrency;
-		bigBundleConfig2.Name = bigBundleConfig.Name;
-		bigBundleConfig2.Skin = bigBundleConfig.Skin;
-		bigBundleConfig2.SoftCurrency = bigBundleConfig.SoftCurrency;
+		BigBundleConfig template = TitleData.Get.BigBundleConfigs[UnityEngine.Random.Range(0, TitleData.Get.BigBundleConfigs.Length)];
+		BigBundleConfig config = new BigBundleConfig();
+		config.Chest = template.Chest;
+		config.Fragments = template.Fragments;
+		config.HardCurrency = template.HardCurrency;
+		config.Name = template.Name;
+		config.Skin = template.Skin;
+		config.SoftCurrency = template.SoftCurrency;
 		ShopBundle shopBundle = new ShopBundle();
 		shopBundle.Content = new List<BundleItem>();
-		shopBundle.Price = bigBundleConfig2.HardCurrency;
-		UIBigBundleShop.AddSkinToBundle(ref bigBundleConfig2, ref shopBundle);
-		UIBigBundleShop.AddChestsToBundle(bigBundleConfig2, ref shopBundle);
-		UIBigBundleShop.AddWeaponsToBundle(bigBundleConfig2, ref shopBundle);
-		UIBigBundleShop.AddSoftToBundle(bigBundleConfig2, ref shopBundle);
-		shopBundle.Name = bigBundleConfig2.Name;
+		shopBundle.Price = config.HardCurrency;
+		UIBigBundleShop.AddSkinToBundle(ref config, ref shopBundle);
+		UIBigBundleShop.AddChestsToBundle(config, ref shopBundle);
+		UIBigBundleShop.AddWeaponsToBundle(config, ref shopBundle);
+		UIBigBundleShop.AddSoftToBundle(config, ref shopBundle);
+		shopBundle.Name = config.Name;
 		return shopBundle;
 	}
 
@@ -239,12 +239,12 @@ public class UIBigBundleShop : MonoBehaviour
 			// is required, or the indexing below throws.
 			for (int i = 1; i < WeaponsManager.Get.Weapons.Count; i++)
 			{
-				Weapon component = WeaponsManager.Get.Weapons[i].GetComponent<Weapon>();
-				if (component.Rarity == rewardRarity)
+				Weapon weapon = WeaponsManager.Get.Weapons[i].GetComponent<Weapon>();
+				if (weapon.Rarity == rewardRarity)
 				{
-					if (component.Type != Weapon.WeaponType.Secondary)
+					if (weapon.Type != Weapon.WeaponType.Secondary)
 					{
-						if (!component.Config.Locked)
+						if (!weapon.Config.Locked)
 						{
 							list.Add(i);
 						}

@@ -196,12 +196,12 @@ public class UIFragmentShop : MonoBehaviour
     void LoadNewDailyOffer()
     {
         Dictionary<string, string> newData = new Dictionary<string, string>();
-        bool keepingLegendary = UnityEngine.Random.value < ShopMenu.RatioEpicOnLegendary;
+        bool epicOffer = UnityEngine.Random.value < ShopMenu.RatioEpicOnLegendary;
 
         UpdateBannerColor();        
 
         PlayerData.Get.MyUserData.Offers[2] = ShopMenu.GetOffer(PlayerData.Get.MyUserData.Offers[2],
-                                                                                       keepingLegendary == true ? RewardRarity.Epic : RewardRarity.Legendary);
+                                                                                       epicOffer ? RewardRarity.Epic : RewardRarity.Legendary);
         PlayerData.Get.MyUserData.OffersBought[2] = 0;
 
         newData.Add("ThirdOffer", PlayerData.Get.MyUserData.Offers[2].ToString());
