@@ -17,7 +17,7 @@ public class UIAchievementBar : MonoBehaviour
     {
         ValueText.text = currentValue + "/" + value;
 
-        float f = (float)currentValue / (float)value;
+        float f = (float)currentValue / value;
         if (f >= 1)
         {
             f = 1;

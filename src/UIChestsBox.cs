@@ -40,8 +40,7 @@ public class UIChestsBox : MonoBehaviour
         {
             if (PlayerData.Get.DailyChestTimeLeft > 0)
             {
-                string timerText;
-                timerText = new DateTime().AddSeconds(PlayerData.Get.DailyChestTimeLeft).ToString("HH\\:mm\\:ss");
+                string timerText = new DateTime().AddSeconds(PlayerData.Get.DailyChestTimeLeft).ToString("HH\\:mm\\:ss");
                 FreeChestTimerTxt.text = string.Format(TextManager.Get.RequestText("TEXT_CHEST_NEXTFREECHEST"), timerText);
             }
         }

@@ -37,7 +37,7 @@ public class UICounter : MonoBehaviour
         switch (CurrentCurrencyType)
         {
             case CurrencyType.Gems:
-                mCurrencies = (int)PlayerData.Get.Currencies.Gems;
+                mCurrencies = PlayerData.Get.Currencies.Gems;
                 PlayerData.Get.GemsUpdated += UpdatePlayerCurrencies;
                 break;
             case CurrencyType.Medals:
@@ -95,11 +95,11 @@ public class UICounter : MonoBehaviour
                     }
                     else
                     {
-                        PlayDropMedalFX((int)PlayerData.Get.Currencies.Gems - mBeginPickingCurrencies);
+                        PlayDropMedalFX(PlayerData.Get.Currencies.Gems - mBeginPickingCurrencies);
                     }
                 }
 
-                mUpdateTotal = StartCoroutine(UpdateTotal(mCurrencies, (int)PlayerData.Get.Currencies.Gems, directSet));
+                mUpdateTotal = StartCoroutine(UpdateTotal(mCurrencies, PlayerData.Get.Currencies.Gems, directSet));
                 break;
             case CurrencyType.Medals:
                 if (!directSet)

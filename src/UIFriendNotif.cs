@@ -54,7 +54,7 @@ public class UIFriendNotif : UINotification
 
     public override void Accept()
     {
-        SocialManager.Get.RequestFriend("" + mCurrentRequest.UserId, false);
+        SocialManager.Get.RequestFriend(mCurrentRequest.UserId, false);
         if (NotificationAnim)
         {
             NotificationAnim.Play("A_UI_NotificationClose");

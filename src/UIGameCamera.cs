@@ -10,7 +10,7 @@ using TMPro;
 /// </summary>
 public class UIGameCamera : MonoBehaviour
 {
-    private static UIGameCamera mInstance;
+    private static UIGameCamera sInstance;
 
     [Header("Canvas")]
     public GameObject VignettingLowHp;
@@ -56,7 +56,7 @@ public class UIGameCamera : MonoBehaviour
     private PlayerController.PlayerState mPlayerState;
     private bool mPlayerConnected;
 
-    public static UIGameCamera Get { get { return mInstance; } }
+    public static UIGameCamera Get { get { return sInstance; } }
 
     private static Color sHitColor = new Color(0.8980392f,0.09803922f,0.07450981f,1.0f);
 
@@ -66,7 +66,7 @@ public class UIGameCamera : MonoBehaviour
 
     void Awake()
     {
-        mInstance = this;
+        sInstance = this;
         gameObject.SetActive(false);
     }
 
@@ -186,7 +186,7 @@ public class UIGameCamera : MonoBehaviour
     {
         // Analytics are logged before the Die RPC, while the match parameters are still readable.
         // Without a local player, the game is left directly.
-        if (Game.Get.MyPlayer != null) AnalyticsEvents.Get.LogMatchLeftEvent(Game.Get.MyPlayer.GetMatchParameters(), (int)PlayerData.Get.Currencies.TemporaryMedals);
+        if (Game.Get.MyPlayer != null) AnalyticsEvents.Get.LogMatchLeftEvent(Game.Get.MyPlayer.GetMatchParameters(), PlayerData.Get.Currencies.TemporaryMedals);
         if (Game.Get.MyPlayer != null) Game.Get.MyPlayer.MyPhotonView.RPC("Die", PhotonTargets.All, -1,0,PhotonNetwork.ServerTimestamp);
         else Game.Get.LeaveGame();
         Game.Get.Paused = false;
@@ -196,7 +196,7 @@ public class UIGameCamera : MonoBehaviour
     {
         Reconnect.SetActive(false);
         // Match parameters are logged before LeaveGame runs, when there is still a local player.
-        if (Game.Get.MyPlayer != null) AnalyticsEvents.Get.LogMatchLeftEvent(Game.Get.MyPlayer.GetMatchParameters(), (int)PlayerData.Get.Currencies.TemporaryMedals);
+        if (Game.Get.MyPlayer != null) AnalyticsEvents.Get.LogMatchLeftEvent(Game.Get.MyPlayer.GetMatchParameters(), PlayerData.Get.Currencies.TemporaryMedals);
         Game.Get.LeaveGame();
         Game.Get.Paused = false;
         MenuManager.Get.MenuBars.enabled = true;

@@ -33,7 +33,6 @@ public class UILeaderboardSlot : MonoBehaviour
         }
         else
         {
-            int position = data.DisplayName.IndexOf('#');
             // Only the part before the first '#' is shown: "Name#1234" shows as "Name". An empty
             // name shows as "guest".
             PlayerName.text = data.DisplayName.Split('#')[0];

@@ -37,7 +37,7 @@ public class UINotifAcv : MonoBehaviour
 
         if (count > MAXCOUNTLABEL)
         {
-            countString = "99+";
+            countString = MAXCOUNTLABEL + "+";
         }
         else
         {
