@@ -23,7 +23,7 @@ public class RewardChestFX : MonoBehaviour
 
     //-- UNITY --------------------------------------------//
 
-    private static RewardChestFX mInstance;
+    private static RewardChestFX sInstance;
     public RewardsManager RewardManager;
 
 
@@ -40,7 +40,7 @@ public class RewardChestFX : MonoBehaviour
     {
         get
         {
-            return mInstance;
+            return sInstance;
         }
     }
 
@@ -48,7 +48,7 @@ public class RewardChestFX : MonoBehaviour
     void Awake()
     {
         // The most recently woken instance becomes the one returned by Get.
-        mInstance = this;
+        sInstance = this;
     }
 
     //- METHODS  --------------------------------------------//
@@ -94,9 +94,9 @@ public class RewardChestFX : MonoBehaviour
 
         // RewardSlot is 1-based: slot n uses child n − 1 and UIRewards[n − 1]. The range check
         // above is against the number of children.
-        UIReward FxToPlay = RewardManager.UIRewards[(RewardSlot - 1)];
-        RewardType type = FxToPlay.RewardType;
-        RewardRarity rarity = FxToPlay.RewardRarity;
+        UIReward reward = RewardManager.UIRewards[(RewardSlot - 1)];
+        RewardType type = reward.RewardType;
+        RewardRarity rarity = reward.RewardRarity;
 
         GameObject Fx = PoolManager.Get.GetObject(GetFx(type, rarity).Fx);
 
@@ -123,9 +123,9 @@ public class RewardChestFX : MonoBehaviour
         }
 
 
-        UIReward FxToPlay = RewardManager.UIRewards[(RewardSlot - 1)];
-        RewardType type = FxToPlay.RewardType;
-        RewardRarity rarity = FxToPlay.RewardRarity;
+        UIReward reward = RewardManager.UIRewards[(RewardSlot - 1)];
+        RewardType type = reward.RewardType;
+        RewardRarity rarity = reward.RewardRarity;
 
         GameObject Fx = PoolManager.Get.GetObject(GetFx(type, rarity).TrailFx);
 
@@ -158,11 +158,11 @@ public class RewardChestFX : MonoBehaviour
     /// </summary>
     public void DestroyAllTrail()
     {
-        foreach (UIReward Reward in RewardManager.UIRewards)
+        foreach (UIReward reward in RewardManager.UIRewards)
         {
-            if (Reward.TrailFx)
+            if (reward.TrailFx)
             {
-                PoolManager.Get.Release(Reward.TrailFx);
+                PoolManager.Get.Release(reward.TrailFx);
             }
         }
     }

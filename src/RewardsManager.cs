@@ -10,7 +10,7 @@ public class RewardsManager : MonoBehaviour
     public static Color RareColor = new Color(255 / 255.0f, 125 / 255.0f, 59 / 255.0f, 1);
     public static Color EpicColor = new Color(236 / 255.0f, 59 / 255.0f, 255 / 255.0f, 1);
     public static Color LegendaryColor = new Color(106 / 255.0f, 186 / 255.0f, 58 / 255.0f, 1);
-    private static RewardsManager mInstance;
+    private static RewardsManager sInstance;
 
     public Sprite[] ChestsSprites;
     public Transform RewardsTransform;
@@ -28,7 +28,7 @@ public class RewardsManager : MonoBehaviour
     #region Public Properties
     public static RewardsManager Get
     {
-        get { return mInstance; }
+        get { return sInstance; }
     }
     #endregion
 
@@ -38,7 +38,7 @@ public class RewardsManager : MonoBehaviour
     #region Private Methods
     void Awake()
     {
-        mInstance = this;
+        sInstance = this;
     }
 
     public void OnClickBackGrp()

@@ -3,13 +3,13 @@ using UnityEngine;
 
 public class SkinsManager : MonoBehaviour
 {
-	private static SkinsManager mInstance;
+	private static SkinsManager sInstance;
 
 	public static SkinsManager Get
 	{
 		get
 		{
-			return SkinsManager.mInstance;
+			return SkinsManager.sInstance;
 		}
 	}
 
@@ -19,7 +19,7 @@ public class SkinsManager : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		SkinsManager.mInstance = this;
+		SkinsManager.sInstance = this;
 		this.SkinsDict = new Dictionary<string, Skin>();
 		for (int i = 0; i < this.Skins.Count; i++)
 		{

@@ -14,7 +14,7 @@ public class UIConsole : MonoBehaviour
     public LogType LogLevel;
     public bool ShowCallStack;
 
-    private static UIConsole mInstance;
+    private static UIConsole sInstance;
 
     Queue<string> mLines = new Queue<string>();
     bool mDirty;
@@ -24,13 +24,13 @@ public class UIConsole : MonoBehaviour
     {
         // Only the first instance stays. Destroy(this) removes just this component, not its
         // GameObject.
-        if (mInstance != null)
+        if (sInstance != null)
         {
             Destroy(this);
             return;
         }
 
-        mInstance = this;
+        sInstance = this;
 
         Application.logMessageReceived += HandlelogMessageReceived;
         Show(false);
@@ -104,16 +104,16 @@ public class UIConsole : MonoBehaviour
     }
 
     /// <summary>
-    /// This needs an instance that has already woken, or mInstance is null.
+    /// This needs an instance that has already woken, or sInstance is null.
     /// </summary>
     public static void LogEachFrame(string text)
     {
-        mInstance.ClearedConsole.text += text + "\n";
+        sInstance.ClearedConsole.text += text + "\n";
     }
 
     public static void Log(string text)
     {
-        mInstance.LogPermanent(text);
+        sInstance.LogPermanent(text);
     }
 
     public void LogPermanent(string text)

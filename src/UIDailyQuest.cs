@@ -12,7 +12,7 @@ public class UIDailyQuest : MonoBehaviour
 
 	DailyObjective mObjective;
 	float mNextValue;
-	float mCurrenTimer;
+	float mCurrentTimer;
 	UIDailyMission mDailyMission;
 
 
@@ -25,7 +25,7 @@ public class UIDailyQuest : MonoBehaviour
 
 	void Update ()
 	{
-		if (Updateprogress ()) {
+		if (UpdateProgress ()) {
 			this.enabled = false;
 		}
 	}
@@ -68,19 +68,19 @@ public class UIDailyQuest : MonoBehaviour
 		
 		mNextValue = mNextValue / dailyValue;
 		// The timer starts where stored progress sits: 3 of 5 with Delay 2 starts at 1.2 seconds.
-		mCurrenTimer = currentValue * Delay / dailyValue;
+		mCurrentTimer = currentValue * Delay / dailyValue;
 		enabled = true;
 	}
 
-	bool Updateprogress ()
+	bool UpdateProgress ()
 	{		
-		mCurrenTimer += Time.deltaTime;
-		// This reduces to mCurrenTimer / Delay, so the fill rises by 1/Delay per second.
-		float timerAjust = mCurrenTimer * mObjective.Value / Delay;
-		timerAjust = timerAjust / mObjective.Value;
-		DailyProgress.fillAmount = timerAjust; 
+		mCurrentTimer += Time.deltaTime;
+		// This reduces to mCurrentTimer / Delay, so the fill rises by 1/Delay per second.
+		float timerAdjust = mCurrentTimer * mObjective.Value / Delay;
+		timerAdjust = timerAdjust / mObjective.Value;
+		DailyProgress.fillAmount = timerAdjust; 
 
-		if (timerAjust >= mNextValue) {
+		if (timerAdjust >= mNextValue) {
 			// A completed quest plays its animation and fills the reward panel instead of
 			// advancing. The chain resumes from that panel's NextDaily.
 			if (mObjective.IsCompleted ()) {

@@ -25,11 +25,11 @@ public class UILeaderboardResultSlot : MonoBehaviour
     /// </summary>
     public void Init(string data, int rank, bool newRank, bool PVP)
     {
-        List<string> splitedData = SplitData(data);
-        PlayerName.text = splitedData[0];
-        mUserIdForPic = long.Parse(splitedData[1]);
+        List<string> splitData = SplitData(data);
+        PlayerName.text = splitData[0];
+        mUserIdForPic = long.Parse(splitData[1]);
         RequestProfilePicture();
-        Level.text = splitedData[2];
+        Level.text = splitData[2];
 
         // The icons are reset first, as the arrows are below, so an earlier Init does not leave one
         // showing.
@@ -56,16 +56,16 @@ public class UILeaderboardResultSlot : MonoBehaviour
 
     private List<string> SplitData(string data)
     {
-        List<string> splitedData = new List<string>();
+        List<string> splitData = new List<string>();
         // Split keeps empty fields, so the indexes stay aligned.
-        string[] dataSplited = data.Split(new char[] { ';' });
+        string[] parts = data.Split(new char[] { ';' });
 
-        for (int t = 0; t < dataSplited.Length; t++)
+        for (int t = 0; t < parts.Length; t++)
         {
-            splitedData.Add(dataSplited[t]);
+            splitData.Add(parts[t]);
         }
 
-        return splitedData;
+        return splitData;
     }    
 
     void RequestProfilePicture()

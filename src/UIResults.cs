@@ -303,10 +303,8 @@ public class UIResults : Menu
     {
        
 
-        float total = (TitleData.Get.ScoreXP.XPByKill * player.Stats.Kills) +
-                       Mathf.Floor(TitleData.Get.ScoreXP.XPBySecond * timeAlive);
-
-        return total;
+        return (TitleData.Get.ScoreXP.XPByKill * player.Stats.Kills) +
+               Mathf.Floor(TitleData.Get.ScoreXP.XPBySecond * timeAlive);
     }
 
     private void Respawn()
@@ -346,13 +344,13 @@ public class UIResults : Menu
 
   
 
-		float timerLearderboard = player.Stats.TimeWithCrown;
+		float timerLeaderboard = player.Stats.TimeWithCrown;
 		// Example: 125.7 s gives 2 minutes and 5 seconds, shown as "02:05".
 		int minutes = Mathf.FloorToInt(timeAlive / 60);
 		int seconds = Mathf.FloorToInt(timeAlive - minutes * 60);
 
-        int minutesLeaderboard = Mathf.FloorToInt(timerLearderboard / 60);
-        int secondsLeaderboard = Mathf.FloorToInt(timerLearderboard - minutesLeaderboard * 60);
+        int minutesLeaderboard = Mathf.FloorToInt(timerLeaderboard / 60);
+        int secondsLeaderboard = Mathf.FloorToInt(timerLeaderboard - minutesLeaderboard * 60);
 
         // Closes the open leaderboard interval. Clearing the flag stops SetUIResults from adding
         // the same interval a second time.
@@ -382,13 +380,13 @@ public class UIResults : Menu
             float perc = (Time.timeSinceLevelLoad - startTime) / lerpTime;
 
             float timerLerp = Mathf.Lerp(0, timeAlive, perc);
-            float timerLearderboardLerp = Mathf.Lerp(0, timerLearderboard, perc);
+            float timerLeaderboardLerp = Mathf.Lerp(0, timerLeaderboard, perc);
 
             minutes = Mathf.FloorToInt(timerLerp / 60);
             seconds = Mathf.FloorToInt(timerLerp - minutes * 60);
 
-            minutesLeaderboard = Mathf.FloorToInt(timerLearderboardLerp / 60);
-            secondsLeaderboard = Mathf.FloorToInt(timerLearderboardLerp - minutesLeaderboard * 60);
+            minutesLeaderboard = Mathf.FloorToInt(timerLeaderboardLerp / 60);
+            secondsLeaderboard = Mathf.FloorToInt(timerLeaderboardLerp - minutesLeaderboard * 60);
 
             int killsLerp = Mathf.RoundToInt(Mathf.Lerp(0, player.Stats.Kills, perc));
             int scoreLerp = Mathf.RoundToInt(Mathf.Lerp(0, player.Stats.ScoreBeforeDeath, perc));
