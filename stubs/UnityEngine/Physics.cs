@@ -157,8 +157,8 @@ namespace UnityEngine
                 string m = trigger ? "OnTriggerExit" : "OnCollisionExit";
                 if (p.Item1 && p.Item2)
                 {
-                    Tell(p.Item1, m, trigger ? (object)p.Item2 : Hit(p.Item1, p.Item2));
-                    Tell(p.Item2, m, trigger ? (object)p.Item1 : Hit(p.Item2, p.Item1));
+                    Tell(p.Item1, m, trigger ? p.Item2 : Hit(p.Item1, p.Item2));
+                    Tell(p.Item2, m, trigger ? p.Item1 : Hit(p.Item2, p.Item1));
                 }
             }
             sTouching = now;

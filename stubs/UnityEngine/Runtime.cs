@@ -209,7 +209,7 @@ namespace UnityEngine
         public bool isDone { get { return mTask.IsCompleted; } }
         public override bool keepWaiting { get { return !isDone; } }
 
-        public WWW(string url) : this(url, (WWWForm)null) { }
+        public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form)
         {
             this.url = url;
