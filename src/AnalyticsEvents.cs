@@ -69,7 +69,7 @@ public class AnalyticsEvents : MonoBehaviour
 
         mInitTime = Time.realtimeSinceStartup;
 
-        // Get the count of Events's members
+        // Get the count of Fields' members
         mFieldCount = Enum.GetNames(typeof(Fields)).Length;
     }
 

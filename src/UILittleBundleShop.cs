@@ -25,7 +25,7 @@ public class UILittleBundleShop : MonoBehaviour
 
     private Weapon mWeapon;
 
-    //Counner of the price
+    //Price of the bundle in gems
     private int mGemPrice;
 
     //Scriptable Purchases Utilities
